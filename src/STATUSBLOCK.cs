@@ -1,0 +1,19 @@
+using System.Windows.Forms;
+using com.quavilor.torviza.basic.controller.ui;
+using com.quavilor.torviza.imageviewer.IPUI;
+using NTwain;
+using NTwain.Data;
+
+namespace zeus
+{
+    /// <summary>
+    /// The order follows the status bar's sections, so values can serve as section indexes.
+    /// </summary>
+    public enum STATUSBLOCK
+    {
+        SCANMODE,
+        PROGRESS,
+        FILENAME,
+        FILEFORMAT
+    };
+};
