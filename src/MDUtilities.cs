@@ -688,12 +688,16 @@ namespace zeus
                 // user.config throws ConfigurationErrorsException here. The loop body is empty
                 // because the load is all that is needed.
                 Configuration cfg = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
-                foreach (ConfigurationSectionGroup csg in cfg.SectionGroups)
+                // The groups and sections are taken by name: Mono enumerates these collections
+                // by their names.
+                foreach (string groupName in cfg.SectionGroups.Keys)
                 {
+                    ConfigurationSectionGroup csg = cfg.SectionGroups[groupName];
                     if (csg.SectionGroupName == "userSettings")
                     {
-                        foreach (ConfigurationSection csForeach in csg.Sections)
+                        foreach (string sectionName in csg.Sections.Keys)
                         {
+                            ConfigurationSection csForeach = csg.Sections[sectionName];
                         }
                     }
                 }

@@ -115,6 +115,120 @@ namespace zeus
     };
 
     /// <summary>
+    /// Index of an image stored in a raw file: the scan itself (SN3) and its 100, 50, 25 and
+    /// 12.5 % copies.
+    /// </summary>
+    public enum SD_eMiiScaleIndex
+    {
+        SD_MII_SN3 = 0,
+        SD_MII_S1,
+        SD_MII_S2,
+        SD_MII_S3,
+        SD_MII_S4
+    };
+
+    public enum SD_eMiiBitsPerPixel
+    {
+        SD_MII_8BPP = 8,
+        SD_MII_24BPP = 24
+    };
+
+    /// <summary>
+    /// The wFormat of a raw header: 0 gray, 1 colour with R,G,B bytes.
+    /// </summary>
+    public enum SD_eMiiPixelFormat
+    {
+        SD_MII_CONTONE = 0,
+        SD_MII_COLOR_ARGB = 1
+    };
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct IPSettings_TextureSmoothing
+    {
+        public byte cEnable;
+        public System.UInt16 nStrength;
+        public byte cPreserveDetail;
+    };
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct IPSettings_Filter_GaussianBlur
+    {
+        public System.UInt16 nMask;
+        public System.UInt16 nStrength;
+        public System.UInt16 nThreshold;
+    };
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct IPSettings_Filter_USM
+    {
+        public System.UInt16 nMask;
+        public System.UInt16 nStrength;
+        public System.UInt16 nThreshold;
+        public System.UInt16 nDark;
+        public System.UInt16 nLight;
+    };
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct IPSettings_Filter
+    {
+        public System.UInt16 nFilterID;
+        public System.UInt16 nIntensity;
+        public IPSettings_Filter_Custom stCustom;
+        public IPSettings_Filter_GaussianBlur stGaussianBlur;
+        public IPSettings_Filter_USM stUSM;
+    };
+
+    /// <summary>
+    /// The processing of one page as APPIPLIB takes it; Pack = 1, the same layout on the native side.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct IPSettings
+    {
+        public System.Int32 nBrightness;
+        public System.Int32 nContrast;
+        public IPSettings_TextureSmoothing stTextureSmoothing;
+        public IPSettings_Filter stFilter;
+        public System.UInt16 nRotation;
+    };
+
+    /// <summary>
+    /// The processed image that APPIPLIB hands to MiiDTGAPI: wPixelType 0 gray, 2 RGB.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ACQ_IMAGEINFO
+    {
+        public System.UInt32 dwWidth;
+        public System.UInt32 dwHeight;
+        public System.UInt16 wDepth;
+        public System.UInt16 wPixelType;
+        public System.UInt32 dwRowBytes;
+        public System.UInt32 dwXResolution;
+        public System.UInt32 dwYResolution;
+    };
+
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ACQ_SETUPMEMXFER
+    {
+        public System.UInt32 dwMinBufSize;
+        public System.UInt32 dwMaxBufSize;
+        public System.UInt32 dwPreferred;
+    };
+
+    /// <summary>
+    /// One block of rows: the caller gives pBuffer and dwBufferSize, the transfer fills the rest.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct ACQ_IMAGEMEMXFER
+    {
+        public System.UInt32 dwRows;
+        public System.UInt32 dwYOffset;
+        public System.UInt32 dwBytesPerRow;
+        public System.UInt32 dwBytesWritten;
+        public System.UInt32 dwBufferSize;
+        public System.IntPtr pBuffer;
+    };
+
+    /// <summary>
     /// No StructLayout attribute, so field order is sequential with default packing; the 49
     /// reserved shorts hold room for more fields.
     /// </summary>

@@ -10,8 +10,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using System.Reflection;
-using ExportSettings;
-using IP_API;
 using NTwain;
 using NTwain.Data;
 

@@ -191,7 +191,7 @@ namespace zeus
             {
                 // This fills stMiiRawImgHeader. The row built below reads the raw fields from that
                 // header, so for a stream input they come from whatever header was read last.
-                if (this.MIIDTGAPI_GatMiiRAWInfo(type, ref stMiiRawImgHeader) != 1)
+                if (MainForm.MIIDTGAPI_GatMiiRAWInfo(type, ref stMiiRawImgHeader) != 1)
                 {
                     Log.Write("AddImage : MIIDTGAPI_GatMiiRAWInfo fail.");
                     Log.Write("AddImage End");
@@ -552,13 +552,13 @@ namespace zeus
                     // JPEG 2000 is written in two steps: a temporary BMP is saved, then the
                     // external converter turns it into the target file and deletes the BMP
                     // ("-AutoDel:on").
-                    if (global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.jpg2000)
+                    if (global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
                     {
                         FORMAT tempformat = (FORMAT)global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue;
                         // The format setting is switched to BMP for a moment, so
                         // GetCurrentFileName and GetFormattoACQFFvalue give the BMP name and code.
                         // It is restored right after the save.
-                        global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)FORMAT.bmp;
+                        global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)FORMAT.BMP;
                         tmpFilePath = exportForm.GetCurrentFileName();
                         // "tmp" is inserted before the extension. For example "scan001.bmp"
                         // becomes "scan001tmp.bmp".
@@ -589,10 +589,10 @@ namespace zeus
                 }
                 else
                 {
-                    if (global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.jpg2000)
+                    if (global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
                     {
                         FORMAT tempformat = (FORMAT)global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue;
-                        global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)FORMAT.bmp;
+                        global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)FORMAT.BMP;
                         tmpFilePath = exportForm.GetCurrentFileName();
                         tmpFilePath = Path.Combine(Path.GetDirectoryName(tmpFilePath), Path.GetFileNameWithoutExtension(tmpFilePath) + "tmp" + Path.GetExtension(tmpFilePath));
                         ret = MIIDTGAPI_SaveImage(rawFilePath, tmpFilePath, exportForm.GetFormattoACQFFvalue(), false);

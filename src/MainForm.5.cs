@@ -208,7 +208,7 @@ namespace zeus
                     item.SubItems[14].Text = Properties.Settings.Default.IP_CLOTH_Filter.ToString();
                     item.SubItems[16].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
                     // Sub items 16 and 17 both get the filter intensity default;
-                    // prepareIPsettingsforprocessing reads 16 for the strong edge filter and 17
+                    // prepareIPsettingsforprocessing reads 16 for the luminosity filter and 17
                     // for every other filter.
                     item.SubItems[17].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
                     item.SubItems[18].Text = Properties.Settings.Default.IP_GENERAL_Rotate.ToString();
@@ -508,9 +508,9 @@ namespace zeus
                 ip.stTextureSmoothing.cEnable   = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : 1);
                 ip.stTextureSmoothing.cPreserveDetail = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : System.Convert.ToBoolean(item.SubItems[13].Text) ? 1 : 0);
 
-                // Strong edge reads its intensity from sub item 16; every other filter reads it
+                // Luminosity reads its intensity from sub item 16; every other filter reads it
                 // from 17.
-                int intensityIndex = System.Convert.ToUInt16(item.SubItems[14].Text) == (ushort)FILTER.EDGE_STRONG ? 16 : 17;
+                int intensityIndex = System.Convert.ToUInt16(item.SubItems[14].Text) == (ushort)FILTER.LUMINOSITY ? 16 : 17;
                 ip.stFilter.nFilterID = System.Convert.ToUInt16(item.SubItems[14].Text);
                 ip.stFilter.nIntensity = System.Convert.ToUInt16(item.SubItems[intensityIndex].Text);
             }
@@ -567,7 +567,7 @@ namespace zeus
             base.WndProc(ref m); 
 
             // メニューが選択された場合
-            if (m.Msg == WM_SYSCOMMAND) 
+            if (m.Msg == Constants.SYSCOMMAND) 
             { 
                 // 選択されたメニューを調べる 
                 IntPtr wp = m.WParam; 
@@ -575,10 +575,10 @@ namespace zeus
                 // are left to the base handler.
                 switch (wp.ToInt32()) 
                 { 
-                    case IDM_HELP: 
+                    case Constants.HelpSysMenuID: 
                         buttonHelp_Click();
                         break;
-                    case IDM_ABOUT: 
+                    case Constants.AboutSysMenuID: 
                         buttonAbout_Click();
                         break; 
                     default:
@@ -598,11 +598,11 @@ namespace zeus
             IntPtr hSysMenu = GetSystemMenu(this.Handle, false); 
  
             //区切り線を追加 
-            InsertMenu(hSysMenu, 5, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty); 
+            InsertMenu(hSysMenu, 5, Constants.BYPOSITION | Constants.SEPARATOR, 0, string.Empty); 
  
             //「バージョン情報...」を追加 
-            InsertMenu(hSysMenu, 6, MF_BYPOSITION, IDM_HELP, MDLocalize.GetString("Main_Menu_Help")); 
-            InsertMenu(hSysMenu, 7, MF_BYPOSITION, IDM_ABOUT, MDLocalize.GetString("Main_Menu_About")); 
+            InsertMenu(hSysMenu, 6, Constants.BYPOSITION, Constants.HelpSysMenuID, MDLocalize.GetString("Main_Menu_Help")); 
+            InsertMenu(hSysMenu, 7, Constants.BYPOSITION, Constants.AboutSysMenuID, MDLocalize.GetString("Main_Menu_About")); 
         }
 
         private void buttonHelp_Click()

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using NTwain;
 using NTwain.Data;
-using NTwain.Values;
 
 namespace zeus
 {

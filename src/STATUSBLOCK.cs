@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using com.quavilor.torviza.basic.controller.ui;
-using com.quavilor.torviza.imageviewer.IPUI;
 using NTwain;
 using NTwain.Data;
 

@@ -53,4 +53,31 @@ namespace zeus
         /// </summary>
         public ArrayList thumbnails;
     };
+
+    /// <summary>
+    /// The thumbnail list that SaveSettings writes and LoadSettings reads with BinaryFormatter.
+    /// </summary>
+    [Serializable]
+    public class ThumbnailSettings : System.Collections.Generic.List<ThumbnailBucket>
+    {
+    }
+
+    /// <summary>
+    /// Orders list view groups by their header text.
+    /// </summary>
+    public class ListViewGroupSorter : IComparer
+    {
+        private SortOrder order;
+
+        public ListViewGroupSorter(SortOrder theOrder)
+        {
+            order = theOrder;
+        }
+
+        public int Compare(object x, object y)
+        {
+            int result = String.Compare(((ListViewGroup)x).Header, ((ListViewGroup)y).Header);
+            return order == SortOrder.Descending ? -result : result;
+        }
+    }
 }

@@ -1,4 +1,3 @@
-using com.quavilor.torviza.basic.interfaces;
 using NTwain;
 using System;
 using System.Windows.Forms;
