@@ -704,10 +704,7 @@ namespace zeus
                     realHeight = temp;
                 }
 
-                // ImageRectangle is not public on PictureBox, so it is read by reflection; this
-                // depends on that property keeping its name.
-                PropertyInfo property = naviPicBox.GetType().GetProperty("ImageRectangle", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                Rectangle bounds = (Rectangle)property.GetValue(naviPicBox, null);
+                Rectangle bounds = GetNaviImageBounds();
 
                 rect = CalculatesizetoscaleF(realWidth, realHeight, new RectangleF(0, 0, realWidth, realHeight), Math.Max(bounds.Width, bounds.Height));
 
@@ -727,8 +724,7 @@ namespace zeus
             RectangleF rect = new RectangleF(0, 0, 1, 1);
             if (naviPicBox.Image != null && imageViewPicBox.moveimage != null)
             {
-                PropertyInfo property = naviPicBox.GetType().GetProperty("ImageRectangle", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-                Rectangle bounds = (Rectangle)property.GetValue(naviPicBox, null);
+                Rectangle bounds = GetNaviImageBounds();
                 // The shown part of the preview image is scaled to navigator size and then moved
                 // by the page offset from naviPic_ImgRect.
                 rect = CalculatesizetoscaleF(imageViewPicBox.moveimage.Width, imageViewPicBox.moveimage.Height, imageViewPicBox.move_drawrect, Math.Max(bounds.Width, bounds.Height));

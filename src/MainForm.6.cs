@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using NTwain;
 using NTwain.Data;
@@ -287,6 +288,25 @@ namespace zeus
                 naviPic_ImgRect = GetImageRectangleofNaviImg(thumbnailView.SelectedItems[0]);
                 UpdateNaviCropRect();
             }
+        }
+
+        /// <summary>
+        /// The rectangle the navigator draws its picture in. ImageRectangle is not public on
+        /// PictureBox, so it is read by reflection; Mono's PictureBox has none, and there it is
+        /// worked out as the Zoom size mode draws.
+        /// </summary>
+        private Rectangle GetNaviImageBounds()
+        {
+            PropertyInfo property = naviPicBox.GetType().GetProperty("ImageRectangle", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            if (property != null)
+            {
+                return (Rectangle)property.GetValue(naviPicBox, null);
+            }
+            Size client = naviPicBox.ClientSize;
+            Size image = naviPicBox.Image.Size;
+            float ratio = Math.Min((float)client.Width / image.Width, (float)client.Height / image.Height);
+            Size drawn = new Size((int)(image.Width * ratio), (int)(image.Height * ratio));
+            return new Rectangle((client.Width - drawn.Width) / 2, (client.Height - drawn.Height) / 2, drawn.Width, drawn.Height);
         }
 
         private void splitContainer1_Panel2_Resize(object sender, EventArgs e)

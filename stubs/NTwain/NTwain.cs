@@ -310,7 +310,7 @@ namespace NTwain
     }
 
     /// <summary>
-    /// Writes a page in the scanner's raw format: the 612-byte header (Pack 1, version 1), then
+    /// Writes a page in the scanner's raw format: the 608-byte header (Pack 1, version 1), then
     /// the rows unpadded, R,G,B for colour or one byte a pixel for gray.
     /// </summary>
     internal static class RawPage
@@ -323,7 +323,7 @@ namespace NTwain
                 int width = page.Width, height = page.Height;
                 int dpi = (int)Math.Round(page.HorizontalResolution);
                 int bpp = gray ? 1 : 3;
-                w.Write((uint)612);
+                w.Write((uint)608);
                 w.Write((byte)1);
                 w.Write((byte)0);
                 w.Write(Fixed("Torviza", 64));
