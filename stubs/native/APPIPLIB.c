@@ -210,7 +210,7 @@ static void process(Image *im, const IPSettings *s)
     }
     case FILTER_DETAILENHANCEMENT:
         blurred = box_blur(im, 1);
-        sharpen(im, &blurred, (f->nIntensity ? f->nIntensity : 1) * 0.25, 0, 1, 1);
+        sharpen(im, &blurred, (f->nIntensity ? f->nIntensity : 1) * 0.5, 0, 1, 1);
         free(blurred.p);
         break;
     case FILTER_SHARPENING_SMALL:

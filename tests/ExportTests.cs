@@ -1,0 +1,149 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace zeus.Tests
+{
+    /// <summary>The export settings dialog and the export of the selected pages.</summary>
+    public class ExportTests
+    {
+        private static string NewFolder() { return Path.Combine(Ui.DataHome, "export-" + Guid.NewGuid().ToString("N")); }
+
+        /// <summary>Opens the export settings dialog, lets change act on it, and closes it with button.</summary>
+        private static void ExportSettings(Program program, Action<ExportSettingsForm> change, string button)
+        {
+            Ui.OnDialog = form =>
+            {
+                ExportSettingsForm dialog = form as ExportSettingsForm;
+                if (dialog == null) return false;
+                change(dialog);
+                Ui.Get<Button>(dialog, button).PerformClick();
+                return true;
+            };
+            program.Click("exportSettingsBtn");
+            Assert.Null(Ui.OnDialog);
+        }
+
+        [Fact]
+        public void ExportSettingsAreKeptAfterOkAndNotAfterCancel()
+        {
+            using (Program program = new Program(exportFolder: NewFolder()))
+            {
+                string label = null;
+                ExportSettings(program, dialog =>
+                {
+                    Ui.Get<RadioButton>(dialog, "textRadioBtn").PerformClick();
+                    Ui.Get<TextBox>(dialog, "prefixTextBox").Text = "Scan";
+                    Ui.Get<NumericUpDown>(dialog, "suffixNumber").Value = 7;
+                    Ui.Get<ComboBox>(dialog, "formatComboBox").SelectedValue = FORMAT.TIFF;
+                    Ui.Get<ComboBox>(dialog, "compressionComboBox").SelectedValue = COMPRESS.JPEG;
+                    Ui.Get<TrackBar>(dialog, "qualityTrackBar").Value = 30;
+                    label = Ui.Get<Label>(dialog, "filenameLabel").Text;
+                }, "okBtn");
+                Assert.Equal("Scan-000007.tif", label);
+                Assert.Equal((int)PREFIX.TEXT, Program.Settings["EXPORT_PrefixIndex"]);
+                Assert.Equal("Scan", Program.Settings["EXPORT_PrefixText"]);
+                Assert.Equal(7m, Program.Settings["EXPORT_SuffixNumber"]);
+                Assert.Equal((int)FORMAT.TIFF, Program.Settings["EXPORT_FileFormatValue"]);
+                Assert.Equal((int)COMPRESS.JPEG, Program.Settings["EXPORT_TIFF_CompressionValue"]);
+                Assert.Equal(30, Program.Settings["EXPORT_JPEG_Quality"]);
+                string ini = File.ReadAllText(Path.Combine(Application.StartupPath, "Plug-Ins/Fio/Ulead32.INI"));
+                Assert.Contains("Compress=5", ini);
+                Assert.Contains("Jpeg quality=30", ini);
+
+                ExportSettings(program, dialog =>
+                {
+                    Ui.Get<RadioButton>(dialog, "noneRadioBtn").PerformClick();
+                    Ui.Get<ComboBox>(dialog, "formatComboBox").SelectedValue = FORMAT.BMP;
+                    label = Ui.Get<Label>(dialog, "filenameLabel").Text;
+                }, "cancelBtn");
+                Assert.Equal("000007.bmp", label);
+                Assert.Equal((int)PREFIX.TEXT, Program.Settings["EXPORT_PrefixIndex"]);
+                Assert.Equal((int)FORMAT.TIFF, Program.Settings["EXPORT_FileFormatValue"]);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesTheSelectedPagesWithTheirProcessingAndAnExistingFileStopsIt()
+        {
+            string folder = NewFolder();
+            using (Program program = new Program(exportFolder: folder))
+            {
+                Program.Settings["EXPORT_PrefixIndex"] = (int)PREFIX.TEXT;
+                Program.Settings["EXPORT_PrefixText"] = "Page";
+                Program.Settings["EXPORT_FileFormatValue"] = (int)FORMAT.BMP;
+                program.Scan(2);
+                program.Select(0);
+                Ui.Run(() => program.Control<TrackBar>("brightnessTrackBar").Value = 80);
+                program.Click("rightRotateBtn");
+                program.Select(0, 1);
+                program.Click("exportBtn");
+
+                Assert.Equal(3m, Program.Settings["EXPORT_SuffixNumber"]);
+                using (Bitmap first = new Bitmap(Path.Combine(folder, "Page-000001.bmp")))
+                using (Bitmap second = new Bitmap(Path.Combine(folder, "Page-000002.bmp")))
+                using (Bitmap page = new Bitmap(Program.PageFile))
+                {
+                    Assert.Equal(new Size(220, 160), first.Size);
+                    Assert.Equal(page.Size, second.Size);
+                    Assert.True(Program.Difference(page, second) < 1);
+                    // Turned right: the page's top left corner is now the top right one, and brighter.
+                    Color original = page.GetPixel(2, 2), exported = first.GetPixel(first.Width - 3, 2);
+                    Assert.True(exported.B > original.B + 40, exported + " " + original);
+                }
+                Assert.Contains(Ui.Messages, message => message.Contains("Page-000002.bmp"));
+
+                Program.Settings["EXPORT_SuffixNumber"] = 1m;
+                Ui.Messages.Clear();
+                program.Click("exportBtn");
+                Assert.Contains("The file already exists. Please change the export settings.", Ui.Messages);
+                Assert.Equal(1m, Program.Settings["EXPORT_SuffixNumber"]);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesJpegAndTiffFiles()
+        {
+            string folder = NewFolder();
+            using (Program program = new Program(exportFolder: folder))
+            {
+                program.Scan();
+                program.Select(0);
+                Program.Settings["EXPORT_PrefixIndex"] = (int)PREFIX.NONE;
+                foreach (FORMAT format in new[] { FORMAT.JPEG, FORMAT.TIFF })
+                {
+                    Program.Settings["EXPORT_FileFormatValue"] = (int)format;
+                    program.Click("exportBtn");
+                }
+                using (Bitmap page = new Bitmap(Program.PageFile))
+                using (Bitmap jpeg = new Bitmap(Path.Combine(folder, "000001.jpg")))
+                using (Bitmap tiff = new Bitmap(Path.Combine(folder, "000002.tif")))
+                {
+                    Assert.True(Program.Difference(page, jpeg) < 15);
+                    Assert.True(Program.Difference(page, tiff) < 1);
+                }
+            }
+        }
+
+        /// <summary>A save that fails leaves no file, keeps the running number and stops the export.</summary>
+        [Fact]
+        public void AFailingSaveStopsTheExport()
+        {
+            string folder = NewFolder();
+            using (Program program = new Program(exportFolder: folder))
+            {
+                Program.Settings["EXPORT_PrefixIndex"] = (int)PREFIX.NONE;
+                Program.Settings["EXPORT_FileFormatValue"] = (int)FORMAT.BMP;
+                Directory.CreateDirectory(Path.Combine(folder, "000001.bmp"));
+                program.Scan(2);
+                program.Select(0, 1);
+                program.Click("exportBtn");
+                Assert.Equal(1m, Program.Settings["EXPORT_SuffixNumber"]);
+                Assert.False(File.Exists(Path.Combine(folder, "000002.bmp")));
+                Assert.Empty(Ui.Messages);
+            }
+        }
+    }
+}
