@@ -602,7 +602,7 @@ namespace zeus
                     thumbnailView.Items.Clear();
                     thumbnailImageList.Images.Clear();
                     original_thumbnailArrayList.Clear();
-                    string newname = Path.Combine(Path.GetDirectoryName(APSettingsFile), Path.GetFileNameWithoutExtension(APSettingsFile) + string.Format("_{0:0000}{1:00}{2:00}_{3:00}_{4:00}_{5:00}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second), Path.GetExtension(APSettingsFile));
+                    string newname = Path.Combine(Path.GetDirectoryName(APSettingsFile), Path.GetFileNameWithoutExtension(APSettingsFile) + string.Format("_{0:0000}{1:00}{2:00}_{3:00}_{4:00}_{5:00}", DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second) + Path.GetExtension(APSettingsFile));
                     File.Move(APSettingsFile, newname);
                     Log.Write(string.Format("LoadSettings : {0}", ex.Message));
                     Log.Write("LoadSettings End");
