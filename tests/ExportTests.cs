@@ -145,5 +145,34 @@ namespace zeus.Tests
                 Assert.Empty(Ui.Messages);
             }
         }
+
+        [Fact]
+        public void JpegTwoThousandExportLeavesTheConvertedPagesAndNoTemporaryBmp()
+        {
+            string folder = NewFolder();
+            using (Program program = new Program(exportFolder: folder))
+            {
+                ComboBox formats = Ui.Get<ComboBox>(program.Control<ExportSettingsForm>("exportForm"), "formatComboBox");
+                Assert.Contains(Ui.Run(() => (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, FORMAT>>)formats.DataSource), format => format.Value == FORMAT.JPEG2K);
+                Program.Settings["EXPORT_PrefixIndex"] = (int)PREFIX.NONE;
+                Program.Settings["EXPORT_FileFormatValue"] = (int)FORMAT.JPEG2K;
+                program.Scan(2);
+                program.Select(0, 1);
+                program.Click("exportBtn");
+                string[] converted = { Path.Combine(folder, "000001.jp2"), Path.Combine(folder, "000002.jp2") };
+                for (int i = 0; i < 300 && (Directory.GetFiles(folder, "*.bmp").Length > 0 || !File.Exists(converted[0]) || !File.Exists(converted[1])); i++)
+                    System.Threading.Thread.Sleep(100);
+                Assert.Empty(Directory.GetFiles(folder, "*.bmp"));
+                using (Bitmap page = new Bitmap(Program.PageFile))
+                {
+                    foreach (string jp2 in converted)
+                    {
+                        System.Diagnostics.Process.Start("opj_decompress", string.Format("-i \"{0}\" -o \"{0}.png\"", jp2)).WaitForExit();
+                        using (Bitmap opened = new Bitmap(jp2 + ".png"))
+                            Assert.True(Program.Difference(page, opened) < 10);
+                    }
+                }
+            }
+        }
     }
 }
