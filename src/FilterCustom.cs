@@ -108,7 +108,6 @@ namespace zeus
             numericUpDown.Maximum = maximum;
             numericUpDown.Width = width;
             numericUpDown.Tag = (int)column;
-            numericUpDown.TextAlign = HorizontalAlignment.Right;
             numericUpDown.ValueChanged += new EventHandler(numericUpDown_ValueChanged);
             return numericUpDown;
         }
@@ -123,12 +122,12 @@ namespace zeus
             this.weighttableLayoutPanel.ColumnCount = 5;
             this.weighttableLayoutPanel.RowCount = 5;
             this.weighttableLayoutPanel.Location = new System.Drawing.Point(6, 6);
-            this.weighttableLayoutPanel.Size = new System.Drawing.Size(280, 135);
+            this.weighttableLayoutPanel.Size = new System.Drawing.Size(300, 135);
             this.weighttableLayoutPanel.Name = "weighttableLayoutPanel";
             this.weightnumericUpDowns = new NumericUpDown[25];
             for (int i = 0; i < 25; i++)
             {
-                this.weightnumericUpDowns[i] = NewNumericUpDown(IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_00 + i, -255, 255, 50);
+                this.weightnumericUpDowns[i] = NewNumericUpDown(IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_00 + i, -255, 255, 54);
                 this.weightnumericUpDowns[i].Name = string.Format("weight{0}{1}numericUpDown", i / 5, i % 5);
                 this.weighttableLayoutPanel.Controls.Add(this.weightnumericUpDowns[i], i % 5, i / 5);
             }
@@ -158,7 +157,7 @@ namespace zeus
             // 
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.SystemColors.ControlLight;
-            this.ClientSize = new System.Drawing.Size(304, 178);
+            this.ClientSize = new System.Drawing.Size(310, 178);
             this.Controls.Add(this.weighttableLayoutPanel);
             this.Controls.Add(this.inputlabel);
             this.Controls.Add(this.inputnumericUpDown);
