@@ -250,9 +250,8 @@ namespace zeus
                     item.SubItems[54].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_MASK.ToString();
                     item.SubItems[55].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_STRENGTH.ToString();
                     item.SubItems[56].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_THRESHOLD.ToString();
-                    // Sub item 57 is the zoom value; "-1" is not in the scale list, so a
-                    // single-page reset matches no scale track position in the loop below and
-                    // leaves scaletrackBar unchanged.
+                    // Sub item 57 is the zoom value; "-1" is the "fit" entry of the scale list,
+                    // so a single-page reset puts scaletrackBar on "fit" in the loop below.
                     item.SubItems[57].Text = "-1";
                     Properties.Settings.Default.IP_CLOTH_Filter_GB_PreviewCheck = true;
                     // The controls are set from the values just written, so whichever selected
