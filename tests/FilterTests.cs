@@ -29,6 +29,17 @@ namespace zeus.Tests
             }
         }
 
+        /// <summary>Moves a trackbar of a filter panel and lets go of it, as a user does.</summary>
+        private static void DragTrackBar(Form panel, string name, int value)
+        {
+            Ui.Run(() =>
+            {
+                TrackBar trackBar = Ui.Get<TrackBar>(panel, name);
+                trackBar.Value = value;
+                Ui.Call(panel, "trackbar_MouseUp", trackBar, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            });
+        }
+
         [Fact]
         public void IntensitiesAndFilterPanelsChangeThePreview()
         {
@@ -63,12 +74,7 @@ namespace zeus.Tests
                 Assert.True(Ui.Run(() => program.Control<Panel>("filterpanel_gaussian").Visible && !program.Control<Panel>("filterpanel_custom").Visible));
                 FilterGaussianBlur gaussian = program.Control<FilterGaussianBlur>("filtergaussianblurForm");
                 before = Program.Copy(program.Preview.realimage);
-                Ui.Run(() =>
-                {
-                    TrackBar strength = Ui.Get<TrackBar>(gaussian, "strengthtrackBar");
-                    strength.Value = 8;
-                    Ui.Call(gaussian, "trackbar_MouseUp", strength, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-                });
+                DragTrackBar(gaussian, "strengthtrackBar", 8);
                 Assert.Equal("8", program.Column(page, IMAGEPROPERTY.IP_FILTER_GB_STRENGTH));
                 Assert.True(Program.Difference(before, Program.Copy(program.Preview.realimage)) > 0.2);
 
@@ -76,12 +82,7 @@ namespace zeus.Tests
                 Assert.True(Ui.Run(() => program.Control<Panel>("filterpanel_sharpen").Visible));
                 FilterUSM usm = program.Control<FilterUSM>("filterusmForm");
                 before = Program.Copy(program.Preview.realimage);
-                Ui.Run(() =>
-                {
-                    TrackBar strength = Ui.Get<TrackBar>(usm, "strengthtrackBar");
-                    strength.Value = 500;
-                    Ui.Call(usm, "trackbar_MouseUp", strength, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
-                });
+                DragTrackBar(usm, "strengthtrackBar", 500);
                 Assert.Equal("500", program.Column(page, IMAGEPROPERTY.IP_FILTER_USM_STRENGTH));
                 Assert.True(Program.Difference(before, Program.Copy(program.Preview.realimage)) > 0.2);
             }
