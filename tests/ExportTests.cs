@@ -174,5 +174,39 @@ namespace zeus.Tests
                 }
             }
         }
+
+        /// <summary>A page scanned in gray goes through the gray paths: thumbnail, preview, processing, export.</summary>
+        [Fact]
+        public void AGrayPageIsPreviewedProcessedAndExportedInGray()
+        {
+            string folder = NewFolder();
+            Environment.SetEnvironmentVariable("SCANNER_STUB_GRAY", "1");
+            try
+            {
+                using (Program program = new Program(exportFolder: folder))
+                {
+                    Program.Settings["EXPORT_PrefixIndex"] = (int)PREFIX.NONE;
+                    Program.Settings["EXPORT_FileFormatValue"] = (int)FORMAT.BMP;
+                    program.Scan();
+                    program.Select(0);
+                    Assert.Equal("8", program.Column(Ui.Run(() => program.Thumbnails.Items[0]), IMAGEPROPERTY.RAW_DEPTH));
+                    Bitmap preview = Program.Copy(program.Preview.realimage);
+                    Ui.Run(() => program.Control<TrackBar>("brightnessTrackBar").Value = -60);
+                    Assert.True(Program.Difference(preview, Program.Copy(program.Preview.realimage)) > 10);
+                    program.Click("exportBtn");
+                    using (Bitmap exported = new Bitmap(Path.Combine(folder, "000001.bmp")))
+                    using (Bitmap page = new Bitmap(Program.PageFile))
+                    {
+                        Assert.Equal(System.Drawing.Imaging.PixelFormat.Format8bppIndexed, exported.PixelFormat);
+                        Color original = page.GetPixel(120, 10);
+                        Assert.True(exported.GetPixel(120, 10).R < (original.R * 299 + original.G * 587 + original.B * 114) / 1000 - 40);
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SCANNER_STUB_GRAY", null);
+            }
+        }
     }
 }

@@ -8,8 +8,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using NTwain.Data;
@@ -337,16 +339,24 @@ namespace NTwain
                 w.Write((ushort)0);
                 w.Write(new byte[256]);
                 w.Write(new byte[256]);
-                byte[] row = new byte[width * bpp];
-                for (int y = 0; y < height; y++)
+                // The page's pixels as 24-bit B,G,R rows, written as R,G,B or gray.
+                using (Bitmap rgb = new Bitmap(width, height, PixelFormat.Format24bppRgb))
                 {
-                    for (int x = 0; x < width; x++)
+                    using (Graphics g = Graphics.FromImage(rgb)) g.DrawImage(page, 0, 0, width, height);
+                    BitmapData data = rgb.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+                    byte[] bgr = new byte[width * 3], row = new byte[width * bpp];
+                    for (int y = 0; y < height; y++)
                     {
-                        Color c = page.GetPixel(x, y);
-                        if (gray) row[x] = (byte)((c.R * 299 + c.G * 587 + c.B * 114) / 1000);
-                        else { row[3 * x] = c.R; row[3 * x + 1] = c.G; row[3 * x + 2] = c.B; }
+                        Marshal.Copy(IntPtr.Add(data.Scan0, y * data.Stride), bgr, 0, bgr.Length);
+                        for (int x = 0; x < width; x++)
+                        {
+                            byte b = bgr[3 * x], gr = bgr[3 * x + 1], r = bgr[3 * x + 2];
+                            if (gray) row[x] = (byte)((r * 299 + gr * 587 + b * 114) / 1000);
+                            else { row[3 * x] = r; row[3 * x + 1] = gr; row[3 * x + 2] = b; }
+                        }
+                        w.Write(row);
                     }
-                    w.Write(row);
+                    rgb.UnlockBits(data);
                 }
             }
         }
