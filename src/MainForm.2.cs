@@ -396,13 +396,7 @@ namespace zeus
 
             this.ipTabControl.Width = this.generalTabPage.Width= this.scannerTabPage.Width = this.panel1.Width;
             flowLayoutPanel_forgeneraltabpage.SuspendLayout(); 
-            foreach (Control control in flowLayoutPanel_forgeneraltabpage.Controls)
-            {
-                if (control is Panel)
-                {
-                    control.Width = flowLayoutPanel_forgeneraltabpage.ClientSize.Width - flowLayoutPanel_forgeneraltabpage.Margin.Size.Width;
-                }
-            }
+            AdjustGeneralTabPanelsWidth();
             flowLayoutPanel_forgeneraltabpage.ResumeLayout();
             Log.Write("AdjustMainFromPosition End");
         }
