@@ -57,9 +57,19 @@ namespace zeus.Tests
         [Fact]
         public void ZoomControlsAndKeysChangeTheScaleAndTheNavigatorMovesThePreview()
         {
+            // A colour page larger than the preview, so that at 100 % the part in view fills it.
+            string large = Path.Combine(Ui.DataHome, "large.png");
+            using (Bitmap small = new Bitmap(Program.PageFile))
+            using (Bitmap page = new Bitmap(small, 850, 1100))
+            {
+                page.SetResolution(100, 100);
+                page.Save(large, System.Drawing.Imaging.ImageFormat.Png);
+            }
             using (Program program = new Program())
             {
-                program.Scan();
+                Environment.SetEnvironmentVariable("SCANNER_STUB_PAGE", large);
+                try { program.Scan(); }
+                finally { Environment.SetEnvironmentVariable("SCANNER_STUB_PAGE", Program.PageFile); }
                 ListViewItem page = program.Select(0);
                 Ui.Run(() =>
                 {
@@ -67,6 +77,16 @@ namespace zeus.Tests
                     Assert.Equal("Fit", label.Text);
                     program.Control<Button>("actualimageBtn").PerformClick();
                     Assert.Equal("100%", label.Text);
+                    // The screen shows the page's part in view.
+                    program.Preview.Refresh();
+                    Ui.WaitFor(() => false, 300);
+                    Rectangle client = program.Preview.RectangleToScreen(program.Preview.ClientRectangle);
+                    Assert.Equal(client.Size, program.Preview.realimage.Size);
+                    using (Bitmap screen = new Bitmap(client.Width, client.Height))
+                    {
+                        using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(client.Location, Point.Empty, client.Size);
+                        Assert.True(Program.Difference(program.Preview.realimage, screen) < 2);
+                    }
                     Assert.Equal("1", page.SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text);
                     program.Control<Button>("zoominBtn").PerformClick();
                     Assert.Equal("150%", label.Text);

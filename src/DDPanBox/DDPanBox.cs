@@ -760,6 +760,8 @@ namespace DDPanBox
             }
 
             base.OnPaint(e);
+            // Pending drawing reaches the double buffer before it is shown.
+            e.Graphics.Flush();
         }
 
         /// <summary>
