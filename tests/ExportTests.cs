@@ -150,7 +150,8 @@ namespace zeus.Tests
         public void JpegTwoThousandExportLeavesTheConvertedPagesAndNoTemporaryBmp()
         {
             string folder = NewFolder();
-            using (Program program = new Program(exportFolder: folder))
+            // Held with a backslash between folders, as the default export folder is.
+            using (Program program = new Program(exportFolder: Path.GetDirectoryName(folder) + "\\" + Path.GetFileName(folder)))
             {
                 ComboBox formats = Ui.Get<ComboBox>(program.Control<ExportSettingsForm>("exportForm"), "formatComboBox");
                 Assert.Contains(Ui.Run(() => (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, FORMAT>>)formats.DataSource), format => format.Value == FORMAT.JPEG2K);

@@ -1,5 +1,6 @@
 // Replacement for the JPEG 2000 converter JP2K_EXE.exe that the program starts for a JPEG-2000
-// export: -fOri:<bmp> -fTar:<jp2> [-AutoDel:on]. Reads the BMP, writes the JPEG 2000 file through
+// export: -fOri:<bmp> -fTar:<jp2> [-AutoDel:on], paths as on Windows (a backslash separates
+// folders). Reads the BMP, writes the JPEG 2000 file through
 // OpenJPEG's opj_compress (Debian's libopenjp2-tools) with the quality of [JP2K] in
 // Plug-Ins/Fio/Ulead32.INI beside it, and deletes the BMP when -AutoDel:on.
 using System;
@@ -15,8 +16,8 @@ static class JP2K_EXE
         bool autoDelete = false;
         foreach (string arg in args)
         {
-            if (arg.StartsWith("-fOri:", StringComparison.OrdinalIgnoreCase)) source = arg.Substring(6).Trim('"');
-            else if (arg.StartsWith("-fTar:", StringComparison.OrdinalIgnoreCase)) target = arg.Substring(6).Trim('"');
+            if (arg.StartsWith("-fOri:", StringComparison.OrdinalIgnoreCase)) source = arg.Substring(6).Trim('"').Replace('\\', '/');
+            else if (arg.StartsWith("-fTar:", StringComparison.OrdinalIgnoreCase)) target = arg.Substring(6).Trim('"').Replace('\\', '/');
             else if (arg.Equals("-AutoDel:on", StringComparison.OrdinalIgnoreCase)) autoDelete = true;
         }
         if (source == null || target == null || !File.Exists(source))
