@@ -366,6 +366,7 @@ namespace zeus {
 						Properties.Settings.Default.EXPORT_LocationIndex = oldIndex;
 					}
 				}
+				fbd.Dispose();
 				try {
 					locationComboBox.SelectedIndex = Properties.Settings.Default.EXPORT_LocationIndex;
 				} catch {
@@ -396,7 +397,7 @@ namespace zeus {
 
 		private void resetLocationComboboxItems(StringCollection locations = null) {
 			locationComboBox.Items.Clear();
-			if (locations != null) {
+			if (locations != null && locations.Count > 0) {
 				foreach (string item in Properties.Settings.Default.EXPORT_Locations) {
 					locationComboBox.Items.Add(item);
 					this.calculateLocationTextLength();
@@ -404,7 +405,11 @@ namespace zeus {
 			} else {
 				locationComboBox.Items.Add(MDUtilities.DefaultSaveDirectory);
 			}
-			locationComboBox.SelectedIndex = Properties.Settings.Default.EXPORT_LocationIndex;
+			try {
+				locationComboBox.SelectedIndex = Properties.Settings.Default.EXPORT_LocationIndex;
+			} catch {
+				locationComboBox.SelectedIndex = Properties.Settings.Default.EXPORT_LocationIndex = 0;
+			}
 		}
 
 		private void locationComboBox_SelectedIndexChanged(object sender, EventArgs e) {
@@ -500,6 +505,7 @@ namespace zeus {
 			if (regKey != null) {
 				string installpath = (string)regKey.GetValue("InstallPath");
 				string version = (string)regKey.GetValue("Version");
+				regKey.Close();
 				if (System.IO.Directory.Exists(installpath)  && version == "11.10.00" && System.IO.File.Exists(J2kpath)) {
 					return true;
 				}
@@ -534,6 +540,7 @@ namespace zeus {
 				if (components != null) {
 					components.Dispose();
 				}
+				ttTip.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -119,11 +119,14 @@ namespace zeus
 
 		/// <summary>
 		/// Copies the sender's value into the item and its paired control. Returns true only when
-		/// the stored value changed, so unchanged input causes no reprocessing.
+		/// the stored value changed, so unchanged input, or no item, causes no reprocessing.
 		/// </summary>
 		private bool valuechanged(object sender)
 		{
 			bool changed = false;
+			if (_item == null) {
+				return changed;
+			}
 
 			if (sender == this.strengthtrackBar) {
 				if (Convert.ToInt32(_item.SubItems[55].Text) != this.strengthtrackBar.Value) {

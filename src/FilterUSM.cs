@@ -124,11 +124,16 @@ namespace zeus
 
         /// <summary>
         /// Syncs the partner control and the stored subitem text for the sending control, returning
-        /// true only when the stored value changed. Requires _item set by FilterUSM_Shown.
+        /// true only when the stored value changed. Without an item from FilterUSM_Shown it
+        /// changes nothing.
         /// </summary>
         private bool valuechanged(object sender)
         {
             bool returnvalue = false;
+            if (_item == null)
+            {
+                return returnvalue;
+            }
 
             if( sender == strengthtrackBar)
             {

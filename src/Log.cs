@@ -27,7 +27,15 @@ namespace zeus
             fileName = System.IO.Path.GetPathRoot(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory));
             fileName += "temp";
 
-            System.IO.DirectoryInfo d = System.IO.Directory.CreateDirectory(fileName);
+            System.IO.DirectoryInfo d = new System.IO.DirectoryInfo(fileName);
+            try
+            {
+                d = System.IO.Directory.CreateDirectory(fileName);
+            }
+            catch (Exception)
+            {
+                // No rights, or a file in the way: d does not exist, and that is reported below.
+            }
 
             if (!d.Exists)
             {
@@ -65,11 +73,12 @@ namespace zeus
             if (!islog)
                 return;
 
-            // Each DateTime.Now read is separate, so the fields can straddle a second boundary.
+            // One reading of the clock for all the fields.
+            DateTime now = DateTime.Now;
             file.WriteLine("{0} , {1:00}:{2:00}:{3:00}.{4:000} : {5}",
-                DateTime.Now.ToShortDateString(),
-                DateTime.Now.Hour, DateTime.Now.Minute,
-                DateTime.Now.Second, DateTime.Now.Millisecond,
+                now.ToShortDateString(),
+                now.Hour, now.Minute,
+                now.Second, now.Millisecond,
                 logMessage);
             // Flushing after each line keeps the log complete if the process dies, at the cost of
             // one disk write per call.

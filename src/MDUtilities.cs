@@ -746,7 +746,9 @@ namespace zeus
             }
 
             Bitmap newImg = new Bitmap(width, height);
-            newImg.SetResolution(((Image)alImg[0]).HorizontalResolution, ((Image)alImg[0]).VerticalResolution);              //set  resolution
+            // Mono's GDI+ makes new bitmaps with a resolution of 0, which SetResolution refuses.
+            if (((Image)alImg[0]).HorizontalResolution > 0)
+                newImg.SetResolution(((Image)alImg[0]).HorizontalResolution, ((Image)alImg[0]).VerticalResolution);              //set  resolution
 
             Graphics g = Graphics.FromImage(newImg);
             width = 0;
@@ -777,7 +779,9 @@ namespace zeus
             }
 
             Bitmap newImg = new Bitmap(width, height);
-            newImg.SetResolution(((Image)alImg[0]).HorizontalResolution, ((Image)alImg[0]).VerticalResolution);              //set  resolution
+            // Mono's GDI+ makes new bitmaps with a resolution of 0, which SetResolution refuses.
+            if (((Image)alImg[0]).HorizontalResolution > 0)
+                newImg.SetResolution(((Image)alImg[0]).HorizontalResolution, ((Image)alImg[0]).VerticalResolution);              //set  resolution
 
             Graphics g = Graphics.FromImage(newImg);
             height = 0;

@@ -10,12 +10,11 @@ namespace zeus
             InitializeComponent();
         }
         /// <summary>
-        /// Only values strictly between Minimum and Maximum are applied; the bounds themselves and
-        /// anything outside are ignored.
+        /// Only values from Minimum to Maximum are applied; anything outside is ignored.
         /// </summary>
         public void Setprogressvalue(int value)
         {
-            if (value < progressBar1.Maximum && value > progressBar1.Minimum)
+            if (value <= progressBar1.Maximum && value >= progressBar1.Minimum)
             {
                 progressBar1.Value = value;
             }

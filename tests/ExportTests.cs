@@ -63,6 +63,15 @@ namespace zeus.Tests
                 Assert.Equal((int)PREFIX.TEXT, Program.Settings["EXPORT_PrefixIndex"]);
                 Assert.Equal((int)FORMAT.TIFF, Program.Settings["EXPORT_FileFormatValue"]);
             }
+            // A saved folder index past the list falls back to the first folder.
+            string folder = ((System.Collections.Specialized.StringCollection)Program.Settings["EXPORT_Locations"])[0];
+            Program.Settings["EXPORT_LocationIndex"] = 3;
+            using (Program program = new Program(fresh: false))
+            {
+                Assert.Empty(Ui.Messages);
+                ExportSettings(program, dialog => Assert.Equal(folder, Ui.Get<ComboBox>(dialog, "locationComboBox").Text), "okBtn");
+                Assert.Equal(0, Program.Settings["EXPORT_LocationIndex"]);
+            }
         }
 
         [Fact]

@@ -77,6 +77,10 @@ namespace zeus.Tests
                 DragTrackBar(gaussian, "strengthtrackBar", 8);
                 Assert.Equal("8", program.Column(page, IMAGEPROPERTY.IP_FILTER_GB_STRENGTH));
                 Assert.True(Program.Difference(before, Program.Copy(program.Preview.realimage)) > 0.2);
+                // Shown without a page, the panel's controls change no page.
+                Ui.Run(() => { ListViewItem none = null; DDPanBox.DDPanBox preview = program.Preview; gaussian.FilterGaussianBlur_Shown(ref none, ref preview); });
+                DragTrackBar(gaussian, "strengthtrackBar", 5);
+                Assert.Equal("8", program.Column(page, IMAGEPROPERTY.IP_FILTER_GB_STRENGTH));
 
                 Ui.Run(() => filters.SelectedValue = (int)FILTER.USM);
                 Assert.True(Ui.Run(() => program.Control<Panel>("filterpanel_sharpen").Visible));

@@ -87,6 +87,12 @@ namespace zeus.Tests
                         using (Graphics g = Graphics.FromImage(screen)) g.CopyFromScreen(client.Location, Point.Empty, client.Size);
                         Assert.True(Program.Difference(program.Preview.realimage, screen) < 2);
                     }
+                    // Over the raw read limit the part in view is read in tiles: the same picture.
+                    Bitmap read = new Bitmap(program.Preview.realimage);
+                    Ini.maxsizeofreadingraw = 0;
+                    program.Control<Button>("fitimageBtn").PerformClick();
+                    program.Control<Button>("actualimageBtn").PerformClick();
+                    Assert.True(Program.Difference(read, program.Preview.realimage) < 1);
                     Assert.Equal("1", page.SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text);
                     program.Control<Button>("zoominBtn").PerformClick();
                     Assert.Equal("150%", label.Text);

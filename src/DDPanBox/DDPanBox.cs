@@ -1077,6 +1077,7 @@ namespace DDPanBox
                                 {
                                     _sliceRect.Offset(0 - _intersectRect.X, 0 - _intersectRect.Y);
                                     Bitmap _clone = ((Bitmap)_image).Clone(_sliceRect, _image.PixelFormat);
+                                    _image.Dispose();
                                     _row_images.Add(zeus.MDUtilities.imageResize(_clone, _scale, System.Drawing.Drawing2D.InterpolationMode.Default, System.Drawing.Drawing2D.SmoothingMode.HighQuality, System.Drawing.Drawing2D.PixelOffsetMode.HighQuality));
                                 }
                             }
@@ -1138,6 +1139,7 @@ namespace DDPanBox
             }
             
             Image _fit_image = null;
+            FileStream _rawfile = null;
             // Estimated size of the raw image in MB. Example: 10000x8000 at 24 bits is 240 million
             // bytes, about 229 MB.
             double _fitmem = ((long)(stMiiRawImgHeader.dwWidth * stMiiRawImgHeader.dwHeight) * (stMiiRawImgHeader.wDepth / 8) / 1024.0 / 1024.0);
@@ -1167,7 +1169,7 @@ namespace DDPanBox
                         ArrayList _alOffset = _alScale_12_5_offset;
                         float _scale = Math.Min((Screen.PrimaryScreen.WorkingArea.Width / (float)_stInfo.dwWidth), (Screen.PrimaryScreen.WorkingArea.Height / (float)_stInfo.dwHeight));
 
-                        FileStream _rawfile = new FileStream(rawfilename, FileMode.Open);
+                        _rawfile = new FileStream(rawfilename, FileMode.Open);
                         if (_rawfile == null)
                         {
                             return null;
@@ -1194,6 +1196,7 @@ namespace DDPanBox
                                     {
                                         _sliceRect.Offset(0 - _intersectRect.X, 0 - _intersectRect.Y);
                                         Bitmap _clone = ((Bitmap)_image).Clone(_sliceRect, _image.PixelFormat);                                        
+                                        _image.Dispose();
                                         _row_images.Add(zeus.MDUtilities.imageResize(_clone, _scale, System.Drawing.Drawing2D.InterpolationMode.Default, System.Drawing.Drawing2D.SmoothingMode.HighQuality, System.Drawing.Drawing2D.PixelOffsetMode.HighQuality));
                                     }
                                 }
@@ -1229,6 +1232,7 @@ namespace DDPanBox
             }
             catch (Exception ex)
             {
+                if (_rawfile != null) _rawfile.Close();
                 zeus.Log.Write(string.Format("getfitimage End : {0}", ex.Message));
                 MessageBox.Show(null, ex.Message, zeus.MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -1367,6 +1371,7 @@ namespace DDPanBox
                                                 _intersectRect.Width = (int)_intersectRect.Width;
                                                 _intersectRect.Height = (int)_intersectRect.Height;
                                                 Bitmap _clone = ((Bitmap)_image).Clone(_intersectRect, _image.PixelFormat);
+                                                _image.Dispose();
                                                 _row_images.Add(_clone);
                                             }
                                         }
@@ -1476,14 +1481,15 @@ namespace DDPanBox
 
                                         if (_image != null)
                                         {
-                                            // _scale_image is only assigned when real_scale is
-                                            // below 1.
+                                            // Below 1 the tile is shrunk and the read one
+                                            // disposed; at 1 or more the read tile is kept.
+                                            _scale_image = _image;
                                             if (real_scale < 1)
                                             {
                                                 _scale_image = zeus.MDUtilities.imageResize(_image, real_scale, System.Drawing.Drawing2D.InterpolationMode.Default, System.Drawing.Drawing2D.SmoothingMode.HighQuality, System.Drawing.Drawing2D.PixelOffsetMode.HighQuality);
+                                                _image.Dispose();
                                             }
                                             _row_images.Add(_scale_image);
-                                            _image.Dispose();
                                         }
                                     }
                                     if (_row_images.Count != 0)
