@@ -144,6 +144,7 @@ namespace zeus
                 }
                 Log.Write("MainForm End");
                 MessageBox.Show(null, ex.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Environment.Exit(0);
             }
         }
 
@@ -658,9 +659,15 @@ namespace zeus
                 }
                 else
                 {
-                    _twain.CurrentSource.Enable(SourceEnableMode.ShowUI, true, this.Handle);
-
+                    if (_twain.CurrentSource.Enable(SourceEnableMode.ShowUI, true, this.Handle) != ReturnCode.Success)
+                    {
+                        this.Enabled = true;
+                    }
                 }
+            }
+            else
+            {
+                this.Enabled = true;
             }
             Log.Write("scanButton_Click End");
         }
@@ -671,8 +678,10 @@ namespace zeus
             this.Enabled = false;
             try
             {
-                _twain.CurrentSource.Enable(SourceEnableMode.ShowUI, true, this.Handle);
-
+                if (_twain.CurrentSource.Enable(SourceEnableMode.ShowUI, true, this.Handle) != ReturnCode.Success)
+                {
+                    this.Enabled = true;
+                }
             }
             catch (NTwain.TwainException twain_ex)
             {

@@ -227,6 +227,7 @@ namespace zeus
                 System.Drawing.Drawing2D.PixelOffsetMode.HighQuality));
 
             thumbnailImageList.Images.Add(key, GetThumbNail((Bitmap)original_thumbnailArrayList[original_thumbnailArrayList.Count - 1], thumbNailSize, thumbNailSize, thumbBorderColor, resizedImage.Width, resizedImage.Height, 0));
+            resizedImage.Dispose();
 
             CultureInfo ci = CultureInfo.CreateSpecificCulture("en-US");
             DateTimeFormatInfo dtfi = ci.DateTimeFormat;
@@ -459,6 +460,11 @@ namespace zeus
             return (int)APPIPAPI_Xfer(ref stXfer, ProgressCallbackfunc);
         }
 
+        // The native libraries keep the export's callbacks after exportBtn_Click returns, so the
+        // form holds them and the garbage collector leaves them alone.
+        private ProgressCallback progressCallback;
+        private MiidtgapiImageXferCallback imgXferCallback;
+
         /// <summary>
         /// Exports each selected item in list order to the next file name from exportForm. It stops
         /// at the first missing name, existing file or failed save, so the rest are not exported.
@@ -483,17 +489,16 @@ namespace zeus
             this.Enabled = false;
             this.Cursor = Cursors.WaitCursor;
 
-            // These delegates are passed to native code and are only held in locals for the
-            // duration of this method.
-            ProgressCallback callback = new ProgressCallback(this.ProgressCallbackfunc);
-            APPIPAPI_SetProgressCallBack(callback);
+            // These delegates are passed to native code and are held in the form's fields.
+            progressCallback = new ProgressCallback(this.ProgressCallbackfunc);
+            APPIPAPI_SetProgressCallBack(progressCallback);
 
             ACQ_IMAGEINFO si = new ACQ_IMAGEINFO();
             ACQ_SETUPMEMXFER stsmx = new ACQ_SETUPMEMXFER();
-            MiidtgapiImageXferCallback imgXferCallback = new MiidtgapiImageXferCallback(this.MiidtgapiXferCallbackfunc);
+            imgXferCallback = new MiidtgapiImageXferCallback(this.MiidtgapiXferCallbackfunc);
             MIIDTGAPI_ImageXferCallBack(imgXferCallback);
 
-            MIIDTGAPI_SetProgressCallBack(callback);
+            MIIDTGAPI_SetProgressCallBack(progressCallback);
 
             foreach (ListViewItem item in this.thumbnailView.Items)
             {
@@ -552,7 +557,8 @@ namespace zeus
                     // JPEG 2000 is written in two steps: a temporary BMP is saved, then the
                     // external converter turns it into the target file and deletes the BMP
                     // ("-AutoDel:on").
-                    if (global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
+                    // A failed processing (ret not 1) saves nothing and stops the export below.
+                    if (ret == 1 && global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
                     {
                         FORMAT tempformat = (FORMAT)global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue;
                         // The format setting is switched to BMP for a moment, so
@@ -576,9 +582,10 @@ namespace zeus
                             // The converter is started without waiting, so the target file may not
                             // exist yet when ret is checked below and the summary is shown.
                             p.Start();
+                            p.Dispose();
                         }
                     }
-                    else
+                    else if (ret == 1)
                     {
                         ret = MIIDTGAPI_SaveImage(rawFilePath, exportFilePath, exportForm.GetFormattoACQFFvalue(), true);
                     }
@@ -606,6 +613,7 @@ namespace zeus
                             mypsi.Arguments = String.Format("-fOri:\"{0}\" -fTar:\"{1}\" -AutoDel:on", tmpFilePath, exportFilePath);
                             p.StartInfo = mypsi;
                             p.Start();
+                            p.Dispose();
                         }
                     }
                     else

@@ -21,7 +21,7 @@ namespace zeus
 
         public System.Drawing.Image LoadCropArea(string rawfilename, Rectangle croprect, ushort srcDepth, ushort srcFormat, uint srcRowBytes, long dataposition)
         {
-            
+            System.IO.FileStream fs = null;
             try
             {
                 Log.Write("LoadCropArea Start");
@@ -48,7 +48,7 @@ namespace zeus
                 // 8-bit gray. For a crop 100 pixels wide that is 300 bytes for RGB and 100 bytes
                 // for gray.
                 int readbytes_asrow = (srcFormat == 1 && srcDepth == 24) ? srcWidth * 3 : srcWidth  ;
-                System.IO.FileStream fs = new System.IO.FileStream( rawfilename, FileMode.Open, FileAccess.Read);
+                fs = new System.IO.FileStream( rawfilename, FileMode.Open, FileAccess.Read);
 
                 // The pixel format follows the two supported source types; any other type was
                 // already rejected by the check above.
@@ -129,6 +129,7 @@ namespace zeus
             {
                 // Any failure while reading or building the bitmap is logged and shown, and null
                 // is returned.
+                if (fs != null) fs.Close();
                 Log.Write(string.Format("LoadCropArea End : {0}", ex.Message));
                 MessageBox.Show(null, ex.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return null;
@@ -183,12 +184,10 @@ namespace zeus
                                     {
                                         nindex = 3 * x;
 
-                                        // The source index uses dwWidth * 3 as the row length, not
-                                        // dwRowBytes. This matches the file only when the raw rows
-                                        // carry no padding.
-                                        tmployedata[(ty * bmd.Stride) + nindex + 2] = imgdata[(ty * dwWidth * 3) + nindex];
-                                        tmployedata[(ty * bmd.Stride) + nindex + 1] = imgdata[(ty * dwWidth * 3) + nindex + 1];
-                                        tmployedata[(ty * bmd.Stride) + nindex] = imgdata[(ty * dwWidth * 3) + nindex + 2];
+                                        // The source rows are dwRowBytes long, padding included.
+                                        tmployedata[(ty * bmd.Stride) + nindex + 2] = imgdata[(ty * dwRowBytes) + nindex];
+                                        tmployedata[(ty * bmd.Stride) + nindex + 1] = imgdata[(ty * dwRowBytes) + nindex + 1];
+                                        tmployedata[(ty * bmd.Stride) + nindex] = imgdata[(ty * dwRowBytes) + nindex + 2];
                                     }
 
                                 }
@@ -340,6 +339,7 @@ namespace zeus
                                     MessageBox.Show("APPIPAPIRESIZE_MIIStart() failed!", MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 }
                             }
+                            Marshal.FreeHGlobal(ptrbuf);
                         }
                     }
                 }
@@ -420,6 +420,7 @@ namespace zeus
                     // and the controls below keep the values they had.
                     if(!imageViewPicBox.imagechanged(getrawfilename(thumbnailView.SelectedItems[0]), Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.SCALEVALUE].Text), Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.MAINRUNNING].Text)))
                     {
+                        this.itemSelectionChanged = false;
                         Cursor = Cursors.Default;
                         Log.Write("thumbnailView_ItemSelectionChanged End");
                         return;
@@ -432,10 +433,9 @@ namespace zeus
                     {
                         if (this.scaleoptionsAL[i].ToString() == thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.SCALEVALUE].Text)
                         {
-                            // The label is built from the trackbar's value before that value is
-                            // updated on the next line, so the label shows the previous position,
-                            // not the matching index i.
-                            float showscalevalue = Convert.ToSingle(this.scaleoptionsAL[this.scaletrackBar.Value].ToString());
+                            // The label shows the matching index i, the position the trackbar
+                            // takes on the next line.
+                            float showscalevalue = Convert.ToSingle(this.scaleoptionsAL[i].ToString());
                             this.scalelabel.Text = (showscalevalue == -1f ? MDLocalize.GetString("Scale_Fit") : Convert.ToString(showscalevalue * 100) + "%");
                             this.scaletrackBar.Value = i;
                             break;
@@ -482,8 +482,8 @@ namespace zeus
                     this.generalTabPage.Enabled = true;
                     this.scannerTabPage.Enabled = true;
                     this.resetBtn.Enabled = true;
-                    // The flag is cleared only on this path. An early return or an exception
-                    // leaves it set, and later control changes will then skip reprocessing.
+                    // The flag is cleared here and on the early return above. An exception leaves
+                    // it set, and later control changes will then skip reprocessing.
                     this.itemSelectionChanged = false;
                 }
                 else			//Multiple(2 or more) items, or no item selected

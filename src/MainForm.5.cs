@@ -46,11 +46,12 @@ namespace zeus
                 return null;
             }
 
+            Bitmap bmp = null;
             try
             {
                 // The clone keeps the caller's image unchanged, so realimage_backup and the stored
                 // original thumbnails can be processed again later from the same source.
-                Bitmap bmp = (Bitmap)ori_img.Clone();
+                bmp = (Bitmap)ori_img.Clone();
 
                 APPIP_IMAGEFORMAT image_fomart = APPIP_IMAGEFORMAT.APPIP_IF_BGR;
                 APPIP_IMAGETYPE image_type = APPIP_IMAGETYPE.APPIP_IT_Color;
@@ -72,12 +73,12 @@ namespace zeus
                         break;
                     default:
                         Log.Write(string.Format("IPPorcessing End : bmp.PixelFormat is {0}", bmp.PixelFormat));
+                        bmp.Dispose();
                         return null;
                 }
 
                 // The lock must be released by UnlockBits before RotateFlip or returning bmp; if
-                // APPIPAPI_PREVIEW throws, the catch returns null and the clone stays locked and
-                // undisposed.
+                // APPIPAPI_PREVIEW throws, the catch disposes the clone and returns null.
                 System.Drawing.Imaging.BitmapData BmpData = bmp.LockBits(new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bmp.PixelFormat);
                 // This fills the shared ipseting field, not a local copy, so the last call wins; a
                 // thumbnail call leaves smoothing and the filter switched off in that field until
@@ -103,6 +104,7 @@ namespace zeus
             }
             catch (Exception e)
             {
+                if (bmp != null) bmp.Dispose();
                 Log.Write(string.Format("IPPorcessing End : {0}", e.Message));
                 MessageBox.Show(e.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
@@ -130,9 +132,11 @@ namespace zeus
                 // null bitmap. Sub items 6 and 7 hold the real width and height, and 18 holds the
                 // rotation.
                 thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
-                // The navigator shows the entry read back from the image list. It is not the
-                // bitmap just built.
+                // The navigator shows the entry read back from the image list, a new copy. It is
+                // not the bitmap just built, and the copy it replaces is disposed.
+                Image oldNaviImage = naviPicBox.Image;
                 naviPicBox.Image = thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)];
+                if (oldNaviImage != null) oldNaviImage.Dispose();
             }
             catch (Exception e)
             {
@@ -379,6 +383,8 @@ namespace zeus
                 // The rectangle runs to the full width and height, so the 2 pixel pen is partly
                 // cut off at the right and bottom edges.
                 g.DrawRectangle(pen, 0, 0, bmp.Width, bmp.Height);
+                pen.Dispose();
+                g.Dispose();
                 return bmp;
             }
             catch (Exception e)
@@ -666,14 +672,12 @@ namespace zeus
 
             if (poi.X < 0)
             {
-                // Fixing X resets Y to its unscaled-product value and fixing Y resets X, so only
-                // the last of the two corrections holds when both are negative.
                 dstDrawRect.Location = new PointF(0, srcCropRect.Y * calScale);
             }
 
             if (dstDrawRect.Location.Y < 0)
             {
-                dstDrawRect.Location = new PointF(srcCropRect.X * calScale, 0);
+                dstDrawRect.Location = new PointF(dstDrawRect.Location.X, 0);
             }
 
             if (dstDrawRect.Width <= 0) dstDrawRect.Width = 1;

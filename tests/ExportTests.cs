@@ -88,7 +88,11 @@ namespace zeus.Tests
                 Ui.Run(() => program.Control<TrackBar>("brightnessTrackBar").Value = 80);
                 program.Click("rightRotateBtn");
                 program.Select(0, 1);
+                // The native libraries call the program back while collections run.
+                System.Threading.Thread collector = new System.Threading.Thread(() => { for (int i = 0; i < 300; i++) { GC.Collect(); System.Threading.Thread.Sleep(1); } });
+                collector.Start();
                 program.Click("exportBtn");
+                collector.Join();
 
                 Assert.Equal(3m, Program.Settings["EXPORT_SuffixNumber"]);
                 using (Bitmap first = new Bitmap(Path.Combine(folder, "Page-000001.bmp")))

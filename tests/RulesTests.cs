@@ -164,6 +164,14 @@ namespace zeus.Tests
                         Assert.Equal(Color.Red.ToArgb(), turned.GetPixel(50, 15).ToArgb());
                         Assert.Equal(0, turned.GetPixel(15, 50).A);
                     }
+
+                    // Raw rows are read at their stored length, padding included: 2x2 R,G,B pixels in rows of 8 bytes.
+                    string raw = Path.Combine(Ui.DataHome, "padded.raw");
+                    File.WriteAllBytes(raw, new byte[] { 255, 0, 0, 0, 255, 0, 9, 9, 0, 0, 255, 255, 255, 255, 9, 9 });
+                    SD_MiiRawImgHeader header = new SD_MiiRawImgHeader { wFormat = 1, wDepth = 24, dwWidth = 2, dwHeight = 2, dwRowBytes = 8 };
+                    Bitmap read = (Bitmap)program.Form.MiiRawResized(raw, header, 100, 100);
+                    Assert.Equal(Color.Blue.ToArgb(), read.GetPixel(0, 1).ToArgb());
+                    Assert.Equal(Color.White.ToArgb(), read.GetPixel(1, 1).ToArgb());
                 });
             }
         }
@@ -179,6 +187,11 @@ namespace zeus.Tests
                 Ui.Messages.Clear();
                 program.Select(1);
                 Assert.Contains(Ui.Messages, message => message.Contains("does not exist") || message.Contains("Could not find"));
+                // Its settings still change and show on its thumbnail.
+                Bitmap thumbnail = Program.Copy(Ui.Run(() => program.Control<ImageList>("thumbnailImageList").Images[1]));
+                Ui.Run(() => program.Control<TrackBar>("brightnessTrackBar").Value = 60);
+                Assert.Equal("60", program.Column(second, IMAGEPROPERTY.IP_BRIGHTNESS));
+                Assert.True(Program.Difference(thumbnail, Program.Copy(Ui.Run(() => program.Control<ImageList>("thumbnailImageList").Images[1]))) > 10);
             }
         }
     }
