@@ -55,20 +55,20 @@ namespace zeus
                     // Non-numeric text throws FormatException and a value outside a trackbar range
                     // throws ArgumentOutOfRangeException; both are caught below, leaving later
                     // controls unchanged.
-                    masksizetrackBar.Value = Convert.ToInt32(_item.SubItems[(int)ScanInfo.USMask].Text);
+                    masksizetrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text);
                     masksizelabel.Text = masksizeList[masksizetrackBar.Value].Key;
 
-                    strengthtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)ScanInfo.USBlurStrength].Text);
-                    strengthnumericUpDown.Text = _item.SubItems[(int)ScanInfo.USBlurStrength].Text;
+                    strengthtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text);
+                    strengthnumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text;
 
-                    thresholdtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)ScanInfo.USThreshold].Text);
-                    thresholdnumericUpDown.Text = _item.SubItems[(int)ScanInfo.USThreshold].Text;
+                    thresholdtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text);
+                    thresholdnumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text;
 
-                    darktrackBar.Value = Convert.ToInt32(_item.SubItems[(int)ScanInfo.USDark].Text);
-                    darknumericUpDown.Text = _item.SubItems[(int)ScanInfo.USDark].Text;
+                    darktrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text);
+                    darknumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text;
 
-                    lighttrackBar.Value = Convert.ToInt32(_item.SubItems[(int)ScanInfo.USLight].Text);
-                    lightnumericUpDown.Text = _item.SubItems[(int)ScanInfo.USLight].Text;
+                    lighttrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text);
+                    lightnumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text;
                 }
             }
             catch (Exception ex)
@@ -139,9 +139,9 @@ namespace zeus
             {
                 // Trackbar branches compare against the stored text, so releasing at the same
                 // position triggers no reprocessing.
-                if (Convert.ToInt32(_item.SubItems[(int)ScanInfo.USBlurStrength].Text) != strengthtrackBar.Value)
+                if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text) != strengthtrackBar.Value)
                 {
-                    _item.SubItems[(int)ScanInfo.USBlurStrength].Text = strengthnumericUpDown.Text = strengthtrackBar.Value.ToString();
+                    _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text = strengthnumericUpDown.Text = strengthtrackBar.Value.ToString();
                     returnvalue = true;
                 }
             }
@@ -159,7 +159,7 @@ namespace zeus
                     }
                     else
                     {
-                        _item.SubItems[(int)ScanInfo.USBlurStrength].Text = value.ToString();
+                        _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text = value.ToString();
                         // Assigning the trackbar in code raises no MouseUp or KeyUp, so this does
                         // not re-enter valuechanged.
                         strengthtrackBar.Value = value;
@@ -169,9 +169,9 @@ namespace zeus
             }
             else if( sender == thresholdtrackBar)
             {
-                if (Convert.ToInt32(_item.SubItems[(int)ScanInfo.USThreshold].Text) != thresholdtrackBar.Value)
+                if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text) != thresholdtrackBar.Value)
                 {
-                    _item.SubItems[(int)ScanInfo.USThreshold].Text = thresholdnumericUpDown.Text = thresholdtrackBar.Value.ToString();
+                    _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text = thresholdnumericUpDown.Text = thresholdtrackBar.Value.ToString();
                     returnvalue = true;
                 }
             }
@@ -186,7 +186,7 @@ namespace zeus
                     }
                     else
                     {
-                        _item.SubItems[(int)ScanInfo.USThreshold].Text = value.ToString();
+                        _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text = value.ToString();
                         thresholdtrackBar.Value = value;
                         returnvalue = true;
                     }
@@ -194,9 +194,9 @@ namespace zeus
             }
              else if( sender == darktrackBar)
             {
-                if (Convert.ToInt32(_item.SubItems[(int)ScanInfo.USDark].Text) != darktrackBar.Value)
+                if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text) != darktrackBar.Value)
                 {
-                    _item.SubItems[(int)ScanInfo.USDark].Text = darknumericUpDown.Text = darktrackBar.Value.ToString();
+                    _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text = darknumericUpDown.Text = darktrackBar.Value.ToString();
                     returnvalue = true;
                 }
             }
@@ -213,7 +213,7 @@ namespace zeus
                     }
                     else
                     {
-                        _item.SubItems[(int)ScanInfo.USDark].Text = value.ToString();
+                        _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text = value.ToString();
                         darktrackBar.Value = value;
                         returnvalue = true;
                     }
@@ -221,9 +221,9 @@ namespace zeus
             }
              else if( sender == lighttrackBar)
             {
-                if (Convert.ToInt32(_item.SubItems[(int)ScanInfo.USLight].Text) != lighttrackBar.Value)
+                if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text) != lighttrackBar.Value)
                 {
-                    _item.SubItems[(int)ScanInfo.USLight].Text = lightnumericUpDown.Text = lighttrackBar.Value.ToString();
+                    _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text = lightnumericUpDown.Text = lighttrackBar.Value.ToString();
                     returnvalue = true;
                 }
             }
@@ -238,7 +238,7 @@ namespace zeus
                     }
                     else
                     {
-                        _item.SubItems[(int)ScanInfo.USLight].Text = value.ToString();
+                        _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text = value.ToString();
                         lighttrackBar.Value = value;
                         returnvalue = true;
                     }
@@ -248,9 +248,9 @@ namespace zeus
             {
                 // The stored mask value is the trackbar index; for example, 2 is saved as "2" and
                 // shown as "7x7".
-                if (Convert.ToInt32(_item.SubItems[(int)ScanInfo.USMask].Text) != masksizetrackBar.Value)
+                if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text) != masksizetrackBar.Value)
                 {
-                    _item.SubItems[(int)ScanInfo.USMask].Text = masksizetrackBar.Value.ToString();
+                    _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text = masksizetrackBar.Value.ToString();
                     masksizelabel.Text = masksizeList[ masksizetrackBar.Value].Key;
                     returnvalue = true;
                 }

@@ -130,9 +130,9 @@ namespace zeus
             int rotation = 0;
             foreach (ListViewItem item in thumbnailView.SelectedItems)
             {
-                rotation = Convert.ToInt32(item.SubItems[(int)_LVCL.MAINRUNNING].Text);
+                rotation = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text);
                 rotation = (rotation + (sender == leftRotateBtn ? 3 : 1)) % 4;
-                item.SubItems[(int)_LVCL.MAINRUNNING].Text = rotation.ToString();
+                item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text = rotation.ToString();
                 Updateselectedthumbnail(item);
             }
             if (thumbnailView.SelectedItems.Count == 1)
@@ -195,7 +195,7 @@ namespace zeus
             scalelabel.Text = (showscalevalue == -1f ? MDLocalize.GetString("Scale_Fit") : Convert.ToString(showscalevalue * 100) + "%");
             if (thumbnailView.SelectedItems.Count == 1)
             {
-                thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.SCALEVALUE].Text = scaleoptionsAL[scaletrackBar.Value].ToString();
+                thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text = scaleoptionsAL[scaletrackBar.Value].ToString();
                 imageViewPicBox.scalechanged(showscalevalue);
             }
             Log.Write("scaletrackBar_ValueChanged End");

@@ -418,7 +418,7 @@ namespace zeus
 
                     // If the view reports that the image did not change, the method returns early,
                     // and the controls below keep the values they had.
-                    if(!imageViewPicBox.imagechanged(getrawfilename(thumbnailView.SelectedItems[0]), Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.SCALEVALUE].Text), Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.MAINRUNNING].Text)))
+                    if(!imageViewPicBox.imagechanged(getrawfilename(thumbnailView.SelectedItems[0]), Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text), Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text)))
                     {
                         this.itemSelectionChanged = false;
                         Cursor = Cursors.Default;
@@ -431,7 +431,7 @@ namespace zeus
 
                     for (int i = 0; i < this.scaleoptionsAL.Count; i++)
                     {
-                        if (this.scaleoptionsAL[i].ToString() == thumbnailView.SelectedItems[0].SubItems[(int)_LVCL.SCALEVALUE].Text)
+                        if (this.scaleoptionsAL[i].ToString() == thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text)
                         {
                             // The label shows the matching index i, the position the trackbar
                             // takes on the next line.
@@ -447,19 +447,19 @@ namespace zeus
                         if (item.Selected)
                         {
                             //General
-                            brightnessTrackBar.Value = Convert.ToInt32(item.SubItems[(int)_LVCL.BRIGHTNESS].Text);
-                            brightnessNumberUpDown.Text = item.SubItems[(int)_LVCL.BRIGHTNESS].Text;
-                            contrastTrackBar.Value = Convert.ToInt32(item.SubItems[(int)_LVCL.CONTRAST].Text);
-                            contrastNumberUpDown.Text = item.SubItems[(int)_LVCL.CONTRAST].Text;
-                            smoothingStrengthTrackBar.Value = Convert.ToInt32(item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text);
-                            smoothingStrengthnumericUpDown.Text = item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text;
-                            smoothingPreserveDetailCheckBox.Checked = Convert.ToBoolean(item.SubItems[(int)_LVCL.SMOOTHINGPRESERVEDETAIL].Text);
+                            brightnessTrackBar.Value = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text);
+                            brightnessNumberUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text;
+                            contrastTrackBar.Value = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text);
+                            contrastNumberUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text;
+                            smoothingStrengthTrackBar.Value = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text);
+                            smoothingStrengthnumericUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text;
+                            smoothingPreserveDetailCheckBox.Checked = Convert.ToBoolean(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text);
 
                             // A filter value that cannot be parsed or assigned falls back to
                             // FILTER.NONE.
                             try
                             {
-                                filterComboBox.SelectedValue = Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER].Text);
+                                filterComboBox.SelectedValue = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text);
                             }
                             catch
                             {
@@ -471,7 +471,7 @@ namespace zeus
                             // The thumbnail is rebuilt from the stored original at the same
                             // ImageList index, so the original list and the ImageList must stay in
                             // the same order.
-                            thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)this.original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)_LVCL.WIDTH].Text), int.Parse(item.SubItems[(int)_LVCL.HEIGHT].Text), int.Parse(item.SubItems[(int)_LVCL.MAINRUNNING].Text));
+                            thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)this.original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
 
                             naviPicBox.Image = thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)];
                         }
@@ -554,8 +554,8 @@ namespace zeus
 
         private string getrawfilename(ListViewItem item)
         {
-            // The raw file is named after the HEADER column and stored in the thumbnails folder.
-            return Path.Combine(zeus.Properties.Settings.Default.MAIN_ThumbnailsPath, item.SubItems[(int)_LVCL.HEADER].Text + ".raw");
+            // The raw file is named after the RAW_FILENAME column and stored in the thumbnails folder.
+            return Path.Combine(zeus.Properties.Settings.Default.MAIN_ThumbnailsPath, item.SubItems[(int)IMAGEPROPERTY.RAW_FILENAME].Text + ".raw");
         }
 
         /// <summary>
@@ -574,9 +574,9 @@ namespace zeus
 
                     if (sender == brightnessTrackBar)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.BRIGHTNESS].Text) != brightnessTrackBar.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text) != brightnessTrackBar.Value)
                         {
-                            item.SubItems[(int)_LVCL.BRIGHTNESS].Text = brightnessTrackBar.Value.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text = brightnessTrackBar.Value.ToString();
                             if (!itemSelectionChanged)
                             {
                                 IPProcessingOnSelectedItemOfMainFrom(item);
@@ -587,7 +587,7 @@ namespace zeus
                     else if (sender == brightnessNumberUpDown)
                     {
                         int inputValue = (int)((System.Windows.Forms.NumericUpDown)sender).Value;
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.BRIGHTNESS].Text) != inputValue)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text) != inputValue)
                         {
                             // NumericUpDown.Value is already clamped to its range, so this branch
                             // only restores the text from the trackbar.
@@ -597,7 +597,7 @@ namespace zeus
                             }
                             else
                             {
-                                item.SubItems[(int)_LVCL.BRIGHTNESS].Text = inputValue.ToString();
+                                item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text = inputValue.ToString();
                                 if (!itemSelectionChanged)
                                 {
                                     IPProcessingOnSelectedItemOfMainFrom(item);
@@ -608,9 +608,9 @@ namespace zeus
                     }
                     else if (sender == contrastTrackBar)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.CONTRAST].Text) != contrastTrackBar.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text) != contrastTrackBar.Value)
                         {
-                            item.SubItems[(int)_LVCL.CONTRAST].Text = contrastTrackBar.Value.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text = contrastTrackBar.Value.ToString();
                             if (!itemSelectionChanged)
                             {
                                 IPProcessingOnSelectedItemOfMainFrom(item);
@@ -621,7 +621,7 @@ namespace zeus
                     else if (sender == contrastNumberUpDown)
                     {
                         int inputValue = (int)((System.Windows.Forms.NumericUpDown)sender).Value;
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.CONTRAST].Text) != inputValue)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text) != inputValue)
                         {
                             if (inputValue > contrastNumberUpDown.Maximum || inputValue < contrastNumberUpDown.Minimum)
                             {
@@ -629,7 +629,7 @@ namespace zeus
                             }
                             else
                             {
-                                item.SubItems[(int)_LVCL.CONTRAST].Text = inputValue.ToString();
+                                item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text = inputValue.ToString();
                                 if (!itemSelectionChanged)
                                 {
                                     IPProcessingOnSelectedItemOfMainFrom(item);
@@ -640,9 +640,9 @@ namespace zeus
                     }
                     else if (sender == smoothingStrengthTrackBar)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text) != smoothingStrengthTrackBar.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text) != smoothingStrengthTrackBar.Value)
                         {
-                            item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text = smoothingStrengthTrackBar.Value.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text = smoothingStrengthTrackBar.Value.ToString();
                             if (!itemSelectionChanged)
                             {
                                 IPProcessingOnSelectedItemOfMainFrom(item);
@@ -656,7 +656,7 @@ namespace zeus
                     else if (sender == smoothingStrengthnumericUpDown)
                     {
                         int inputValue = (int)((System.Windows.Forms.NumericUpDown)sender).Value;
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text) != inputValue)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text) != inputValue)
                         {
                             if (inputValue > smoothingStrengthnumericUpDown.Maximum || inputValue < smoothingStrengthnumericUpDown.Minimum)
                             {
@@ -664,7 +664,7 @@ namespace zeus
                             }
                             else
                             {
-                                item.SubItems[(int)_LVCL.SMOOTHINGSTRENGTH].Text = inputValue.ToString();
+                                item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text = inputValue.ToString();
                                 if (!itemSelectionChanged)
                                 {
                                     IPProcessingOnSelectedItemOfMainFrom(item);
@@ -676,7 +676,7 @@ namespace zeus
                     }
                     else if (sender == smoothingPreserveDetailCheckBox)
                     {
-                        item.SubItems[(int)_LVCL.SMOOTHINGPRESERVEDETAIL].Text = smoothingPreserveDetailCheckBox.Checked.ToString();
+                        item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text = smoothingPreserveDetailCheckBox.Checked.ToString();
                         if (!itemSelectionChanged)
                         {
                             IPProcessingOnSelectedItemOfMainFrom(item);
@@ -684,9 +684,9 @@ namespace zeus
                     }
                     else if (sender == filterComboBox)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER].Text) != Convert.ToInt32(filterComboBox.SelectedValue))
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text) != Convert.ToInt32(filterComboBox.SelectedValue))
                         {
-                            item.SubItems[(int)_LVCL.FILTER].Text = filterComboBox.SelectedValue.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text = filterComboBox.SelectedValue.ToString();
                             FilterUIUpdate(item);
 
                             if (!itemSelectionChanged)
@@ -699,9 +699,9 @@ namespace zeus
                     }
                     else if (sender == filterLuminosityIntensityTrackBar)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER_LUMINOSITY_VALUE].Text) != filterLuminosityIntensityTrackBar.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text) != filterLuminosityIntensityTrackBar.Value)
                         {
-                            item.SubItems[(int)_LVCL.FILTER_LUMINOSITY_VALUE].Text = filterLuminosityIntensityTrackBar.Value.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text = filterLuminosityIntensityTrackBar.Value.ToString();
                             if (!itemSelectionChanged)
                             {
                                 IPProcessingOnSelectedItemOfMainFrom(item);
@@ -712,7 +712,7 @@ namespace zeus
                     else if (sender == filterLuminosityNumberUpDown)
                     {
                         // The luminosity value is compared before it is converted to int.
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER_LUMINOSITY_VALUE].Text) != filterLuminosityNumberUpDown.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text) != filterLuminosityNumberUpDown.Value)
                         {
                             int inputValue = (int)((System.Windows.Forms.NumericUpDown)sender).Value;
                             if (inputValue > filterLuminosityNumberUpDown.Maximum || inputValue < filterLuminosityNumberUpDown.Minimum)
@@ -721,7 +721,7 @@ namespace zeus
                             }
                             else
                             {
-                                item.SubItems[(int)_LVCL.FILTER_LUMINOSITY_VALUE].Text = inputValue.ToString();
+                                item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text = inputValue.ToString();
                                 if (!itemSelectionChanged)
                                 {
                                     IPProcessingOnSelectedItemOfMainFrom(item);
@@ -732,9 +732,9 @@ namespace zeus
                     }
                     else if (sender == filterDetailEnhIntensityTrackBar)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER_DETAILENHANCE_VALUE].Text) != filterDetailEnhIntensityTrackBar.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text) != filterDetailEnhIntensityTrackBar.Value)
                         {
-                            item.SubItems[(int)_LVCL.FILTER_DETAILENHANCE_VALUE].Text = filterDetailEnhIntensityTrackBar.Value.ToString();
+                            item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text = filterDetailEnhIntensityTrackBar.Value.ToString();
                             if (!itemSelectionChanged)
                             {
                                 IPProcessingOnSelectedItemOfMainFrom(item);
@@ -744,7 +744,7 @@ namespace zeus
                     }
                     else if (sender == filterDetailEnhNumberUpDown)
                     {
-                        if (Convert.ToInt32(item.SubItems[(int)_LVCL.FILTER_DETAILENHANCE_VALUE].Text) != filterDetailEnhNumberUpDown.Value)
+                        if (Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text) != filterDetailEnhNumberUpDown.Value)
                         {
                             int inputValue = (int)((System.Windows.Forms.NumericUpDown)sender).Value;
                             if (inputValue > filterDetailEnhNumberUpDown.Maximum || inputValue < filterDetailEnhNumberUpDown.Minimum)
@@ -753,7 +753,7 @@ namespace zeus
                             }
                             else
                             {
-                                item.SubItems[(int)_LVCL.FILTER_DETAILENHANCE_VALUE].Text = inputValue.ToString();
+                                item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text = inputValue.ToString();
                                 if (!itemSelectionChanged)
                                 {
                                     IPProcessingOnSelectedItemOfMainFrom(item);
@@ -783,7 +783,7 @@ namespace zeus
 
                 filtertableLayoutPanel.BackColor = System.Drawing.SystemColors.ControlLight;
 
-                FILTER selectedFilter = (FILTER)Convert.ToInt32(aSelectedItem.SubItems[(int)_LVCL.FILTER].Text);
+                FILTER selectedFilter = (FILTER)Convert.ToInt32(aSelectedItem.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text);
 
                 if (selectedFilter == FILTER.CUSTOM)
                 {
@@ -816,7 +816,7 @@ namespace zeus
                     {
                         // A stored value that is missing or out of the trackbar range falls back
                         // to the trackbar minimum.
-                        filterDetailEnhIntensityTrackBar.Value = Convert.ToInt32(aSelectedItem.SubItems[(int)_LVCL.FILTER_DETAILENHANCE_VALUE].Text);
+                        filterDetailEnhIntensityTrackBar.Value = Convert.ToInt32(aSelectedItem.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text);
                     }
                     catch
                     {
@@ -830,7 +830,7 @@ namespace zeus
                 {
                     try
                     {
-                        filterLuminosityIntensityTrackBar.Value = Convert.ToInt32(aSelectedItem.SubItems[(int)_LVCL.FILTER_LUMINOSITY_VALUE].Text);
+                        filterLuminosityIntensityTrackBar.Value = Convert.ToInt32(aSelectedItem.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text);
                     }
                     catch
                     {
