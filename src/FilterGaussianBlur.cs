@@ -63,14 +63,14 @@ namespace zeus
 				_imageViewPicBox = imageViewPicBox;
 
 				if (_item != null) {
-					masksizetrackBar.Value = Convert.ToInt32(_item.SubItems[54].Text);
+					masksizetrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text);
 					masksizelabel.Text = masksizeList[masksizetrackBar.Value].Key;
 
-					strengthtrackBar.Value = Convert.ToInt32(_item.SubItems[55].Text);
-					strengthnumericUpDown.Text = _item.SubItems[55].Text;
+					strengthtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text);
+					strengthnumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text;
 
-					thresholdtrackBar.Value = Convert.ToInt32(_item.SubItems[56].Text);
-					thresholdnumericUpDown.Text = _item.SubItems[56].Text;
+					thresholdtrackBar.Value = Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text);
+					thresholdnumericUpDown.Text = _item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text;
 				}
 			}
 			catch (Exception ex) {
@@ -129,8 +129,8 @@ namespace zeus
 			}
 
 			if (sender == this.strengthtrackBar) {
-				if (Convert.ToInt32(_item.SubItems[55].Text) != this.strengthtrackBar.Value) {
-					_item.SubItems[55].Text = this.strengthnumericUpDown.Text = this.strengthtrackBar.Value.ToString();
+				if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text) != this.strengthtrackBar.Value) {
+					_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text = this.strengthnumericUpDown.Text = this.strengthtrackBar.Value.ToString();
 					changed = true;
 				}
 			}
@@ -144,15 +144,15 @@ namespace zeus
 						strengthnumericUpDown.Text = strengthtrackBar.Value.ToString();
 					}
 					else {
-						_item.SubItems[55].Text = value.ToString();
+						_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text = value.ToString();
 						strengthtrackBar.Value = value;
 						changed = true;
 					}
 				}
 			}
 			else if (sender == this.thresholdtrackBar) {
-				if (Convert.ToInt32(_item.SubItems[56].Text) != this.thresholdtrackBar.Value) {
-					_item.SubItems[56].Text = this.thresholdnumericUpDown.Text = this.thresholdtrackBar.Value.ToString();
+				if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text) != this.thresholdtrackBar.Value) {
+					_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text = this.thresholdnumericUpDown.Text = this.thresholdtrackBar.Value.ToString();
 					changed = true;
 				}
 			}
@@ -164,15 +164,15 @@ namespace zeus
 						thresholdnumericUpDown.Text = thresholdtrackBar.Value.ToString();
 					}
 					else {
-						_item.SubItems[56].Text = value.ToString();
+						_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text = value.ToString();
 						thresholdtrackBar.Value = value;
 						changed = true;
 					}
 				}
 			}
 			else if (sender == this.masksizetrackBar) {
-				if (Convert.ToInt32(_item.SubItems[54].Text) != this.masksizetrackBar.Value) {
-					_item.SubItems[54].Text = this.masksizetrackBar.Value.ToString();
+				if (Convert.ToInt32(_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text) != this.masksizetrackBar.Value) {
+					_item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text = this.masksizetrackBar.Value.ToString();
 					this.masksizelabel.Text = masksizeList[this.masksizetrackBar.Value].Key;
 					changed = true;
 				}

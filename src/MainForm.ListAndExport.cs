@@ -39,73 +39,73 @@ namespace zeus
             {
                 thumbnailProperties = new ThumbnailProperties();
 
-                thumbnailProperties.imageName = item.SubItems[0].Text;
-                thumbnailProperties.createDate = item.SubItems[1].Text;
-                thumbnailProperties.fileName = item.SubItems[2].Text;
-                thumbnailProperties.raw_depth = item.SubItems[3].Text;
-                thumbnailProperties.raw_pixeltype = item.SubItems[4].Text;
-                thumbnailProperties.raw_rowBytes = item.SubItems[5].Text;
-                thumbnailProperties.raw_width = item.SubItems[6].Text;
-                thumbnailProperties.raw_height = item.SubItems[7].Text;
-                thumbnailProperties.raw_xRes = item.SubItems[8].Text;
-                thumbnailProperties.raw_yRes = item.SubItems[9].Text;
+                thumbnailProperties.imageName = item.SubItems[(int)IMAGEPROPERTY.IMAGE_NAME].Text;
+                thumbnailProperties.createDate = item.SubItems[(int)IMAGEPROPERTY.CREATE_DATE].Text;
+                thumbnailProperties.fileName = item.SubItems[(int)IMAGEPROPERTY.RAW_FILENAME].Text;
+                thumbnailProperties.raw_depth = item.SubItems[(int)IMAGEPROPERTY.RAW_DEPTH].Text;
+                thumbnailProperties.raw_pixeltype = item.SubItems[(int)IMAGEPROPERTY.RAW_PIXELTYPE].Text;
+                thumbnailProperties.raw_rowBytes = item.SubItems[(int)IMAGEPROPERTY.RAW_ROWBYTES].Text;
+                thumbnailProperties.raw_width = item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text;
+                thumbnailProperties.raw_height = item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text;
+                thumbnailProperties.raw_xRes = item.SubItems[(int)IMAGEPROPERTY.RAW_XRES].Text;
+                thumbnailProperties.raw_yRes = item.SubItems[(int)IMAGEPROPERTY.RAW_YRES].Text;
 
-                thumbnailProperties.ip_brightness = item.SubItems[10].Text;
-                thumbnailProperties.ip_contrast = item.SubItems[11].Text;
-                thumbnailProperties.ip_smoothing_strength = item.SubItems[12].Text;
-                thumbnailProperties.ip_smoothing_preserveDetail = item.SubItems[13].Text;
-                thumbnailProperties.ip_filter = item.SubItems[14].Text;
+                thumbnailProperties.ip_brightness = item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text;
+                thumbnailProperties.ip_contrast = item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text;
+                thumbnailProperties.ip_smoothing_strength = item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text;
+                thumbnailProperties.ip_smoothing_preserveDetail = item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text;
+                thumbnailProperties.ip_filter = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text;
                 thumbnailProperties.ip_filter_intensity = "1";
-                thumbnailProperties.ip_filter_luminosity_intensity = item.SubItems[16].Text;
-                thumbnailProperties.ip_filter_detail_enh_intensity = item.SubItems[17].Text;
+                thumbnailProperties.ip_filter_luminosity_intensity = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text;
+                thumbnailProperties.ip_filter_detail_enh_intensity = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text;
 
-                thumbnailProperties.ip_rotation = item.SubItems[18].Text;
-                thumbnailProperties.iccprofilefilename = item.SubItems[19].Text;
-                thumbnailProperties.version = item.SubItems[20].Text;
+                thumbnailProperties.ip_rotation = item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text;
+                thumbnailProperties.iccprofilefilename = item.SubItems[(int)IMAGEPROPERTY.ICCPROFILEFILENAME].Text;
+                thumbnailProperties.version = item.SubItems[(int)IMAGEPROPERTY.VERSION].Text;
 
-                thumbnailProperties.ip_filter_custom.weight_00 = item.SubItems[21].Text;
-                thumbnailProperties.ip_filter_custom.weight_01 = item.SubItems[22].Text;
-                thumbnailProperties.ip_filter_custom.weight_02 = item.SubItems[23].Text;
-                thumbnailProperties.ip_filter_custom.weight_03 = item.SubItems[24].Text;
-                thumbnailProperties.ip_filter_custom.weight_04 = item.SubItems[25].Text;
+                thumbnailProperties.ip_filter_custom.weight_00 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_00].Text;
+                thumbnailProperties.ip_filter_custom.weight_01 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_01].Text;
+                thumbnailProperties.ip_filter_custom.weight_02 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_02].Text;
+                thumbnailProperties.ip_filter_custom.weight_03 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_03].Text;
+                thumbnailProperties.ip_filter_custom.weight_04 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_04].Text;
 
-                thumbnailProperties.ip_filter_custom.weight_10 = item.SubItems[26].Text;
-                thumbnailProperties.ip_filter_custom.weight_11 = item.SubItems[27].Text;
-                thumbnailProperties.ip_filter_custom.weight_12 = item.SubItems[28].Text;
-                thumbnailProperties.ip_filter_custom.weight_13 = item.SubItems[29].Text;
-                thumbnailProperties.ip_filter_custom.weight_14 = item.SubItems[30].Text;
+                thumbnailProperties.ip_filter_custom.weight_10 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_10].Text;
+                thumbnailProperties.ip_filter_custom.weight_11 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_11].Text;
+                thumbnailProperties.ip_filter_custom.weight_12 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_12].Text;
+                thumbnailProperties.ip_filter_custom.weight_13 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_13].Text;
+                thumbnailProperties.ip_filter_custom.weight_14 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_14].Text;
 
-                thumbnailProperties.ip_filter_custom.weight_20 = item.SubItems[31].Text;
-                thumbnailProperties.ip_filter_custom.weight_21 = item.SubItems[32].Text;
-                thumbnailProperties.ip_filter_custom.weight_22 = item.SubItems[33].Text;
-                thumbnailProperties.ip_filter_custom.weight_23 = item.SubItems[34].Text;
-                thumbnailProperties.ip_filter_custom.weight_24 = item.SubItems[35].Text;
+                thumbnailProperties.ip_filter_custom.weight_20 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_20].Text;
+                thumbnailProperties.ip_filter_custom.weight_21 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_21].Text;
+                thumbnailProperties.ip_filter_custom.weight_22 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_22].Text;
+                thumbnailProperties.ip_filter_custom.weight_23 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_23].Text;
+                thumbnailProperties.ip_filter_custom.weight_24 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_24].Text;
 
-                thumbnailProperties.ip_filter_custom.weight_30 = item.SubItems[36].Text;
-                thumbnailProperties.ip_filter_custom.weight_31 = item.SubItems[37].Text;
-                thumbnailProperties.ip_filter_custom.weight_32 = item.SubItems[38].Text;
-                thumbnailProperties.ip_filter_custom.weight_33 = item.SubItems[39].Text;
-                thumbnailProperties.ip_filter_custom.weight_34 = item.SubItems[40].Text;
+                thumbnailProperties.ip_filter_custom.weight_30 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_30].Text;
+                thumbnailProperties.ip_filter_custom.weight_31 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_31].Text;
+                thumbnailProperties.ip_filter_custom.weight_32 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_32].Text;
+                thumbnailProperties.ip_filter_custom.weight_33 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_33].Text;
+                thumbnailProperties.ip_filter_custom.weight_34 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_34].Text;
 
-                thumbnailProperties.ip_filter_custom.weight_40 = item.SubItems[41].Text;
-                thumbnailProperties.ip_filter_custom.weight_41 = item.SubItems[42].Text;
-                thumbnailProperties.ip_filter_custom.weight_42 = item.SubItems[43].Text;
-                thumbnailProperties.ip_filter_custom.weight_43 = item.SubItems[44].Text;
-                thumbnailProperties.ip_filter_custom.weight_44 = item.SubItems[45].Text;
-                thumbnailProperties.ip_filter_custom.intput = item.SubItems[46].Text;
-                thumbnailProperties.ip_filter_custom.scale = item.SubItems[47].Text;
-                thumbnailProperties.ip_filter_custom.offset = item.SubItems[48].Text;
+                thumbnailProperties.ip_filter_custom.weight_40 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_40].Text;
+                thumbnailProperties.ip_filter_custom.weight_41 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_41].Text;
+                thumbnailProperties.ip_filter_custom.weight_42 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_42].Text;
+                thumbnailProperties.ip_filter_custom.weight_43 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_43].Text;
+                thumbnailProperties.ip_filter_custom.weight_44 = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_44].Text;
+                thumbnailProperties.ip_filter_custom.intput = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_INPUT].Text;
+                thumbnailProperties.ip_filter_custom.scale = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_SCALE].Text;
+                thumbnailProperties.ip_filter_custom.offset = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_OFFSET].Text;
 
-                thumbnailProperties.ip_filter_usm.mask = item.SubItems[49].Text;
-                thumbnailProperties.ip_filter_usm.strength = item.SubItems[50].Text;
-                thumbnailProperties.ip_filter_usm.dark = item.SubItems[51].Text;
-                thumbnailProperties.ip_filter_usm.threshold = item.SubItems[52].Text;
-                thumbnailProperties.ip_filter_usm.light = item.SubItems[53].Text;
+                thumbnailProperties.ip_filter_usm.mask = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text;
+                thumbnailProperties.ip_filter_usm.strength = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text;
+                thumbnailProperties.ip_filter_usm.dark = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text;
+                thumbnailProperties.ip_filter_usm.threshold = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text;
+                thumbnailProperties.ip_filter_usm.light = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text;
 
-                thumbnailProperties.ip_filter_gb.mask = item.SubItems[54].Text;
-                thumbnailProperties.ip_filter_gb.strength = item.SubItems[55].Text;
-                thumbnailProperties.ip_filter_gb.threshold = item.SubItems[56].Text;
-                thumbnailProperties.scale_value = item.SubItems[57].Text;
+                thumbnailProperties.ip_filter_gb.mask = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text;
+                thumbnailProperties.ip_filter_gb.strength = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text;
+                thumbnailProperties.ip_filter_gb.threshold = item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text;
+                thumbnailProperties.scale_value = item.SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text;
 
                 // The image is looked up by the item's position in thumbnailImageList. This relies
                 // on original_thumbnailArrayList and thumbnailImageList being filled in step, one
@@ -532,10 +532,10 @@ namespace zeus
                 }
 
                 // The first argument is true only when the item has no ICC profile name.
-                if (String.IsNullOrEmpty(item.SubItems[19].Text))
-                    MIIDTGAPI_SetICCProfileFilename(true, item.SubItems[19].Text);
+                if (String.IsNullOrEmpty(item.SubItems[(int)IMAGEPROPERTY.ICCPROFILEFILENAME].Text))
+                    MIIDTGAPI_SetICCProfileFilename(true, item.SubItems[(int)IMAGEPROPERTY.ICCPROFILEFILENAME].Text);
                 else
-                    MIIDTGAPI_SetICCProfileFilename(false, item.SubItems[19].Text);
+                    MIIDTGAPI_SetICCProfileFilename(false, item.SubItems[(int)IMAGEPROPERTY.ICCPROFILEFILENAME].Text);
 
                 // Items with changed image-processing settings go through APPIPAPI, which streams
                 // the processed image into MIIDTGAPI_SaveImage through the transfer callback.
@@ -627,7 +627,7 @@ namespace zeus
                 if (ret == 1)
                 {
                     exportForm.GetNextFileName();
-                    exportedFileNameList.Add(item.SubItems[0].Text);
+                    exportedFileNameList.Add(item.SubItems[(int)IMAGEPROPERTY.IMAGE_NAME].Text);
                     exportedFilePathList.Add(exportFilePath);
                 }
                 else
@@ -784,9 +784,9 @@ namespace zeus
             int cropWidth = 1000;
             int cropHeight = 1000;
             // Rotation is in quarter turns: 1 and 3 swap width and height, and 2 is a half turn.
-            int rotation = Convert.ToInt32(item.SubItems[18].Text);
-            int imageWidth = int.Parse(item.SubItems[6].Text);
-            int imageHeight = int.Parse(item.SubItems[7].Text);
+            int rotation = Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text);
+            int imageWidth = int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text);
+            int imageHeight = int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text);
             Rectangle tempRect = rectCropArea;
             int swap = imageWidth;
 

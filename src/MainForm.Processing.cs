@@ -95,7 +95,7 @@ namespace zeus
                 // Sub item 18 holds the rotation step, and its value is cast straight to
                 // RotateFlipType. So 0 to 3 mean 0, 90, 180 and 270 degrees with no flip, and any
                 // other value would also flip the image.
-                int Rotate = System.Convert.ToInt32(item.SubItems[18].Text);
+                int Rotate = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text);
                 // Rotation runs after the native filter, so the filter always sees the unrotated
                 // scan, even though the rotation value is also passed in ipseting.
                 bmp.RotateFlip((RotateFlipType)Rotate);
@@ -131,7 +131,7 @@ namespace zeus
                 // null result from IPPorcessing goes into GetThumbNail, which returns null for a
                 // null bitmap. Sub items 6 and 7 hold the real width and height, and 18 holds the
                 // rotation.
-                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
+                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
                 // The navigator shows the entry read back from the image list, a new copy. It is
                 // not the bitmap just built, and the copy it replaces is disposed.
                 Image oldNaviImage = naviPicBox.Image;
@@ -205,68 +205,68 @@ namespace zeus
             {
                 if (item.Selected)
                 {
-                    item.SubItems[10].Text = Properties.Settings.Default.IP_GENERAL_Brightness.ToString();
-                    item.SubItems[11].Text = Properties.Settings.Default.IP_GENERAL_Contrast.ToString();
-                    item.SubItems[12].Text = Properties.Settings.Default.IP_CLOTH_SmoothingStrength.ToString();
-                    item.SubItems[13].Text = Properties.Settings.Default.IP_CLOTH_SmoothingPreserveDetail.ToString();
-                    item.SubItems[14].Text = Properties.Settings.Default.IP_CLOTH_Filter.ToString();
-                    item.SubItems[16].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text = Properties.Settings.Default.IP_GENERAL_Brightness.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text = Properties.Settings.Default.IP_GENERAL_Contrast.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text = Properties.Settings.Default.IP_CLOTH_SmoothingStrength.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text = Properties.Settings.Default.IP_CLOTH_SmoothingPreserveDetail.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text = Properties.Settings.Default.IP_CLOTH_Filter.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
                     // Sub items 16 and 17 both get the filter intensity default;
                     // prepareIPsettingsforprocessing reads 16 for the luminosity filter and 17
                     // for every other filter.
-                    item.SubItems[17].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
-                    item.SubItems[18].Text = Properties.Settings.Default.IP_GENERAL_Rotate.ToString();
-                    item.SubItems[21].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_00.ToString();
-                    item.SubItems[22].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_01.ToString();
-                    item.SubItems[23].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_02.ToString();
-                    item.SubItems[24].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_03.ToString();
-                    item.SubItems[25].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_04.ToString();
-                    item.SubItems[26].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_10.ToString();
-                    item.SubItems[27].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_11.ToString();
-                    item.SubItems[28].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_12.ToString();
-                    item.SubItems[29].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_13.ToString();
-                    item.SubItems[30].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_14.ToString();
-                    item.SubItems[31].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_20.ToString();
-                    item.SubItems[32].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_21.ToString();
-                    item.SubItems[33].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_22.ToString();
-                    item.SubItems[34].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_23.ToString();
-                    item.SubItems[35].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_24.ToString();
-                    item.SubItems[36].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_30.ToString();
-                    item.SubItems[37].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_31.ToString();
-                    item.SubItems[38].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_32.ToString();
-                    item.SubItems[39].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_33.ToString();
-                    item.SubItems[40].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_34.ToString();
-                    item.SubItems[41].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_40.ToString();
-                    item.SubItems[42].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_41.ToString();
-                    item.SubItems[43].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_42.ToString();
-                    item.SubItems[44].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_43.ToString();
-                    item.SubItems[45].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_44.ToString();
-                    item.SubItems[46].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Input.ToString();
-                    item.SubItems[47].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Scale.ToString();
-                    item.SubItems[48].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Offset.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY].Text = Properties.Settings.Default.IP_CLOTH_FilterIntensity.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text = Properties.Settings.Default.IP_GENERAL_Rotate.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_00].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_00.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_01].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_01.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_02].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_02.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_03].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_03.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_04].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_04.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_10].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_10.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_11].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_11.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_12].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_12.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_13].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_13.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_14].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_14.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_20].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_20.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_21].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_21.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_22].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_22.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_23].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_23.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_24].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_24.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_30].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_30.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_31].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_31.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_32].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_32.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_33].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_33.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_34].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_34.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_40].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_40.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_41].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_41.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_42].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_42.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_43].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_43.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_44].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Weight_44.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_INPUT].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Input.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_SCALE].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Scale.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_OFFSET].Text = Properties.Settings.Default.IP_CLOTH_Filter_Custom_Offset.ToString();
                     Properties.Settings.Default.IP_CLOTH_Filter_Custom_PreviewCheck = true;
-                    item.SubItems[49].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_MASK.ToString();
-                    item.SubItems[50].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_STRENGTH.ToString();
-                    item.SubItems[51].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_DARK.ToString();
-                    item.SubItems[52].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_THRESHOLD.ToString();
-                    item.SubItems[53].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_LIGHT.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_MASK.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_STRENGTH.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_DARK.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_THRESHOLD.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text = Properties.Settings.Default.IP_CLOTH_Filter_USM_LIGHT.ToString();
                     Properties.Settings.Default.IP_CLOTH_Filter_USM_PreviewCheck = true;
-                    item.SubItems[54].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_MASK.ToString();
-                    item.SubItems[55].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_STRENGTH.ToString();
-                    item.SubItems[56].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_THRESHOLD.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_MASK.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_STRENGTH.ToString();
+                    item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text = Properties.Settings.Default.IP_CLOTH_Filter_GB_THRESHOLD.ToString();
                     // Sub item 57 is the zoom value; "-1" is the "fit" entry of the scale list,
                     // so a single-page reset puts scaletrackBar on "fit" in the loop below.
-                    item.SubItems[57].Text = "-1";
+                    item.SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text = "-1";
                     Properties.Settings.Default.IP_CLOTH_Filter_GB_PreviewCheck = true;
                     // The controls are set from the values just written, so whichever selected
                     // page comes last is what the controls show.
-                    brightnessTrackBar.Value = System.Convert.ToInt32(item.SubItems[10].Text);
-                    brightnessNumberUpDown.Text = item.SubItems[10].Text;
-                    contrastTrackBar.Value = System.Convert.ToInt32(item.SubItems[11].Text);
-                    contrastNumberUpDown.Text = item.SubItems[11].Text;
-                    smoothingStrengthTrackBar.Value = System.Convert.ToInt32(item.SubItems[12].Text);
-                    smoothingStrengthnumericUpDown.Text = item.SubItems[12].Text;
-                    smoothingPreserveDetailCheckBox.Checked = System.Convert.ToBoolean(item.SubItems[13].Text);
+                    brightnessTrackBar.Value = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text);
+                    brightnessNumberUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text;
+                    contrastTrackBar.Value = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text);
+                    contrastNumberUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text;
+                    smoothingStrengthTrackBar.Value = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text);
+                    smoothingStrengthnumericUpDown.Text = item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text;
+                    smoothingPreserveDetailCheckBox.Checked = System.Convert.ToBoolean(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text);
                     // The preserve-detail box is only shown when the smoothing strength is not
                     // zero.
                     smoothingPreserveDetailCheckBox.Visible = (smoothingStrengthTrackBar.Value == 0) ? false : true;
@@ -274,7 +274,7 @@ namespace zeus
                     {
                         // A stored filter number that cannot be parsed falls back to FILTER.NONE
                         // instead of stopping the reset.
-                        filterComboBox.SelectedValue = System.Convert.ToInt32(item.SubItems[14].Text);
+                        filterComboBox.SelectedValue = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text);
                     }
                     catch
                     {
@@ -286,7 +286,7 @@ namespace zeus
                 }
                 // The thumbnail is rebuilt from the unprocessed original, without calling
                 // IPPorcessing, so the reset page shows no processing.
-                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[6].Text), int.Parse(item.SubItems[7].Text), int.Parse(item.SubItems[18].Text));
+                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
             }
             itemSelectionChanged = false;
 
@@ -297,7 +297,7 @@ namespace zeus
                 naviPicBox.Image = thumbnailImageList.Images[Properties.Settings.Default.MAIN_SelectedImageKey];
                 // The preview is reset with the page's rotation and the zoom value stored in sub
                 // item 57.
-                imageViewPicBox.reset(System.Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[18].Text), System.Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[57].Text));
+                imageViewPicBox.reset(System.Convert.ToInt32(thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text), System.Convert.ToSingle(thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text));
                 // The navigator rectangle has to be worked out before UpdateNaviCropRect, because
                 // the crop rectangle is moved by its X and Y.
                 naviPic_ImgRect = GetImageRectangleofNaviImg(thumbnailView.SelectedItems[0]);
@@ -305,7 +305,7 @@ namespace zeus
                 InitScalecontrol(imageViewPicBox.fitimagescalevalue);
                 for (int i = 0; i < scaleoptionsAL.Count; i++)
                 {
-                    if (scaleoptionsAL[i].ToString() == thumbnailView.SelectedItems[0].SubItems[57].Text)
+                    if (scaleoptionsAL[i].ToString() == thumbnailView.SelectedItems[0].SubItems[(int)IMAGEPROPERTY.SCALE_VALUE].Text)
                     {
                         scaletrackBar.Value = i;
                         break;
@@ -497,8 +497,8 @@ namespace zeus
         /// </summary>
         private void prepareIPsettingsforprocessing(ListViewItem item, ref IPSettings ip, bool isthumbnail)
         {
-            ip.nBrightness              = System.Convert.ToInt32(item.SubItems[10].Text);
-            ip.nContrast                = System.Convert.ToInt32(item.SubItems[11].Text);
+            ip.nBrightness              = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_BRIGHTNESS].Text);
+            ip.nContrast                = System.Convert.ToInt32(item.SubItems[(int)IMAGEPROPERTY.IP_CONTRAST].Text);
             if (isthumbnail)
             {
                 ip.stTextureSmoothing.cEnable   = 0;
@@ -507,59 +507,59 @@ namespace zeus
             }
             else
             {
-                ip.stTextureSmoothing.nStrength = System.Convert.ToUInt16(item.SubItems[12].Text);
+                ip.stTextureSmoothing.nStrength = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text);
                 // cEnable and cPreserveDetail test ipseting, not ip. This only matches nStrength
                 // when ip is passed by reference as ipseting, which is how IPPorcessing calls it.
                 ip.stTextureSmoothing.cEnable   = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : 1);
-                ip.stTextureSmoothing.cPreserveDetail = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : System.Convert.ToBoolean(item.SubItems[13].Text) ? 1 : 0);
+                ip.stTextureSmoothing.cPreserveDetail = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : System.Convert.ToBoolean(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text) ? 1 : 0);
 
                 // Luminosity reads its intensity from sub item 16; every other filter reads it
                 // from 17.
-                int intensityIndex = System.Convert.ToUInt16(item.SubItems[14].Text) == (ushort)FILTER.LUMINOSITY ? 16 : 17;
-                ip.stFilter.nFilterID = System.Convert.ToUInt16(item.SubItems[14].Text);
+                int intensityIndex = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text) == (ushort)FILTER.LUMINOSITY ? (int)IMAGEPROPERTY.IP_FILTER_LUMINOSITY_INTENSITY : (int)IMAGEPROPERTY.IP_FILTER_DETAIL_ENH_INTENSITY;
+                ip.stFilter.nFilterID = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER].Text);
                 ip.stFilter.nIntensity = System.Convert.ToUInt16(item.SubItems[intensityIndex].Text);
             }
 
-            ip.nRotation                    = System.Convert.ToUInt16(item.SubItems[18].Text);
+            ip.nRotation                    = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text);
 
-            ip.stFilter.stCustom.nInput     = System.Convert.ToUInt16(item.SubItems[46].Text);
-            ip.stFilter.stCustom.nScale     = System.Convert.ToUInt32(item.SubItems[47].Text);
-            ip.stFilter.stCustom.nOffset    = System.Convert.ToInt16(item.SubItems[48].Text);
-            ip.stFilter.stCustom.nWeight00  = System.Convert.ToInt16(item.SubItems[21].Text);
-            ip.stFilter.stCustom.nWeight01  = System.Convert.ToInt16(item.SubItems[22].Text);
-            ip.stFilter.stCustom.nWeight02  = System.Convert.ToInt16(item.SubItems[23].Text);
-            ip.stFilter.stCustom.nWeight03  = System.Convert.ToInt16(item.SubItems[24].Text);
-            ip.stFilter.stCustom.nWeight04  = System.Convert.ToInt16(item.SubItems[25].Text);
-            ip.stFilter.stCustom.nWeight10  = System.Convert.ToInt16(item.SubItems[26].Text);
-            ip.stFilter.stCustom.nWeight11  = System.Convert.ToInt16(item.SubItems[27].Text);
-            ip.stFilter.stCustom.nWeight12  = System.Convert.ToInt16(item.SubItems[28].Text);
-            ip.stFilter.stCustom.nWeight13  = System.Convert.ToInt16(item.SubItems[29].Text);
-            ip.stFilter.stCustom.nWeight14  = System.Convert.ToInt16(item.SubItems[30].Text);
-            ip.stFilter.stCustom.nWeight20  = System.Convert.ToInt16(item.SubItems[31].Text);
-            ip.stFilter.stCustom.nWeight21  = System.Convert.ToInt16(item.SubItems[32].Text);
-            ip.stFilter.stCustom.nWeight22  = System.Convert.ToInt16(item.SubItems[33].Text);
-            ip.stFilter.stCustom.nWeight23  = System.Convert.ToInt16(item.SubItems[34].Text);
-            ip.stFilter.stCustom.nWeight24  = System.Convert.ToInt16(item.SubItems[35].Text);
-            ip.stFilter.stCustom.nWeight30  = System.Convert.ToInt16(item.SubItems[36].Text);
-            ip.stFilter.stCustom.nWeight31  = System.Convert.ToInt16(item.SubItems[37].Text);
-            ip.stFilter.stCustom.nWeight32  = System.Convert.ToInt16(item.SubItems[38].Text);
-            ip.stFilter.stCustom.nWeight33  = System.Convert.ToInt16(item.SubItems[39].Text);
-            ip.stFilter.stCustom.nWeight34  = System.Convert.ToInt16(item.SubItems[40].Text);
-            ip.stFilter.stCustom.nWeight40  = System.Convert.ToInt16(item.SubItems[41].Text);
-            ip.stFilter.stCustom.nWeight41  = System.Convert.ToInt16(item.SubItems[42].Text);
-            ip.stFilter.stCustom.nWeight42  = System.Convert.ToInt16(item.SubItems[43].Text);
-            ip.stFilter.stCustom.nWeight43  = System.Convert.ToInt16(item.SubItems[44].Text);
-            ip.stFilter.stCustom.nWeight44  = System.Convert.ToInt16(item.SubItems[45].Text);
+            ip.stFilter.stCustom.nInput     = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_INPUT].Text);
+            ip.stFilter.stCustom.nScale     = System.Convert.ToUInt32(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_SCALE].Text);
+            ip.stFilter.stCustom.nOffset    = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_OFFSET].Text);
+            ip.stFilter.stCustom.nWeight00  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_00].Text);
+            ip.stFilter.stCustom.nWeight01  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_01].Text);
+            ip.stFilter.stCustom.nWeight02  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_02].Text);
+            ip.stFilter.stCustom.nWeight03  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_03].Text);
+            ip.stFilter.stCustom.nWeight04  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_04].Text);
+            ip.stFilter.stCustom.nWeight10  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_10].Text);
+            ip.stFilter.stCustom.nWeight11  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_11].Text);
+            ip.stFilter.stCustom.nWeight12  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_12].Text);
+            ip.stFilter.stCustom.nWeight13  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_13].Text);
+            ip.stFilter.stCustom.nWeight14  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_14].Text);
+            ip.stFilter.stCustom.nWeight20  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_20].Text);
+            ip.stFilter.stCustom.nWeight21  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_21].Text);
+            ip.stFilter.stCustom.nWeight22  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_22].Text);
+            ip.stFilter.stCustom.nWeight23  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_23].Text);
+            ip.stFilter.stCustom.nWeight24  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_24].Text);
+            ip.stFilter.stCustom.nWeight30  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_30].Text);
+            ip.stFilter.stCustom.nWeight31  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_31].Text);
+            ip.stFilter.stCustom.nWeight32  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_32].Text);
+            ip.stFilter.stCustom.nWeight33  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_33].Text);
+            ip.stFilter.stCustom.nWeight34  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_34].Text);
+            ip.stFilter.stCustom.nWeight40  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_40].Text);
+            ip.stFilter.stCustom.nWeight41  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_41].Text);
+            ip.stFilter.stCustom.nWeight42  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_42].Text);
+            ip.stFilter.stCustom.nWeight43  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_43].Text);
+            ip.stFilter.stCustom.nWeight44  = System.Convert.ToInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_CUSTOM_WEIGHT_44].Text);
 
-            ip.stFilter.stGaussianBlur.nMask      = System.Convert.ToUInt16(item.SubItems[54].Text);
-            ip.stFilter.stGaussianBlur.nStrength  = System.Convert.ToUInt16(item.SubItems[55].Text);
-            ip.stFilter.stGaussianBlur.nThreshold = System.Convert.ToUInt16(item.SubItems[56].Text);
+            ip.stFilter.stGaussianBlur.nMask      = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_MASK].Text);
+            ip.stFilter.stGaussianBlur.nStrength  = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_STRENGTH].Text);
+            ip.stFilter.stGaussianBlur.nThreshold = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_GB_THRESHOLD].Text);
 
-            ip.stFilter.stUSM.nMask = System.Convert.ToUInt16(item.SubItems[49].Text);
-            ip.stFilter.stUSM.nStrength = System.Convert.ToUInt16(item.SubItems[50].Text);
-            ip.stFilter.stUSM.nThreshold = System.Convert.ToUInt16(item.SubItems[52].Text);
-            ip.stFilter.stUSM.nDark = System.Convert.ToUInt16(item.SubItems[51].Text);
-            ip.stFilter.stUSM.nLight = System.Convert.ToUInt16(item.SubItems[53].Text);
+            ip.stFilter.stUSM.nMask = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_MASK].Text);
+            ip.stFilter.stUSM.nStrength = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_STRENGTH].Text);
+            ip.stFilter.stUSM.nThreshold = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_THRESHOLD].Text);
+            ip.stFilter.stUSM.nDark = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_DARK].Text);
+            ip.stFilter.stUSM.nLight = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_FILTER_USM_LIGHT].Text);
         }
         #endregion ip
 
@@ -695,10 +695,10 @@ namespace zeus
 
             if (naviPicBox.Image != null)
             {
-                int rotate = System.Convert.ToInt32(selectedItem.SubItems[18].Text);
+                int rotate = System.Convert.ToInt32(selectedItem.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text);
 
-                int realWidth = int.Parse(selectedItem.SubItems[6].Text);
-                int realHeight = int.Parse(selectedItem.SubItems[7].Text);
+                int realWidth = int.Parse(selectedItem.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text);
+                int realHeight = int.Parse(selectedItem.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text);
                 int temp = realWidth;
 
                 if (rotate == 1 || rotate == 3)

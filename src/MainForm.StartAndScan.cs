@@ -110,7 +110,7 @@ namespace zeus
                 foreach (ListViewItem lvi in thumbnailView.Items)
                 {
                     thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)] =
-                        GetThumbNail((Bitmap)IPPorcessing(lvi, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(lvi.SubItems[6].Text), int.Parse(lvi.SubItems[7].Text), int.Parse(lvi.SubItems[18].Text));
+                        GetThumbNail((Bitmap)IPPorcessing(lvi, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
                 }
                 Log.Write("thumbnailImageListImagesAdd End");
                 #endregion
