@@ -611,14 +611,14 @@ namespace zeus
             this.Enabled = false;
             if (_twain.State == 4)
             { 
-                using (TWCapability thisTWCapability_38 = new TWCapability(CapabilityId.ICapXferMech, new TWOneValue { Item = (uint)XferMech.Memory, ItemType = ItemType.UInt16 }))
+                using (TWCapability xferMechCapability = new TWCapability(CapabilityId.ICapXferMech, new TWOneValue { Item = (uint)XferMech.Memory, ItemType = ItemType.UInt16 }))
                 {
-                    _twain.CurrentSource.DGControl.Capability.Set(thisTWCapability_38);
+                    _twain.CurrentSource.DGControl.Capability.Set(xferMechCapability);
                 }
 
-                using (TWCapability thisTWCapability_52 = new TWCapability(CapabilityId.ICapImageFileFormat, new TWOneValue { Item = (uint)NTwain.Data.FileFormat.Tiff, ItemType = ItemType.UInt16 }))
+                using (TWCapability fileFormatCapability = new TWCapability(CapabilityId.ICapImageFileFormat, new TWOneValue { Item = (uint)NTwain.Data.FileFormat.Tiff, ItemType = ItemType.UInt16 }))
                 {
-                    _twain.CurrentSource.DGControl.Capability.Set(thisTWCapability_52);
+                    _twain.CurrentSource.DGControl.Capability.Set(fileFormatCapability);
                 }
 
                                 CultureInfo ci = CultureInfo.CreateSpecificCulture("en-US");
