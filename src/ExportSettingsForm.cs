@@ -289,22 +289,22 @@ namespace zeus {
 
 			// The preview layout depends on which control raised the change; the other branches
 			// read the radio buttons.
-			if (sender == (object)this.dateRadioBtn) {
+			if (sender == this.dateRadioBtn) {
 				filenameLabel.Text = dateString + suffixString + extensionString;
-			} else if (sender == (object)this.textRadioBtn || sender == (object)this.prefixTextBox) {
+			} else if (sender == this.textRadioBtn || sender == this.prefixTextBox) {
 				filenameLabel.Text = this.prefixTextBox.Text + suffixString + extensionString;
-			} else if (sender == (object)this.noneRadioBtn) {
+			} else if (sender == this.noneRadioBtn) {
 				// The None option keeps the suffix on, so the string starts with "-". Dropping it
 				// turns "-000042" into "000042".
 				suffixString = suffixString.Remove(0, 1);
 				filenameLabel.Text = suffixString + extensionString;
-			} else if (sender == (object)this.suffixCheckBox) {
+			} else if (sender == this.suffixCheckBox) {
 				if (this.dateRadioBtn.Checked) {
 					filenameLabel.Text = dateString + suffixString + extensionString;
 				} else if (this.textRadioBtn.Checked) {
 					filenameLabel.Text = this.prefixTextBox.Text + suffixString + extensionString;
 				}
-			} else if (sender == (object)this.suffixNumber) {
+			} else if (sender == this.suffixNumber) {
 				if (this.dateRadioBtn.Checked) {
 					filenameLabel.Text = dateString + suffixString + extensionString;
 				} else if (this.textRadioBtn.Checked) {
@@ -313,7 +313,7 @@ namespace zeus {
 					suffixString = suffixString.Remove(0, 1);
 					filenameLabel.Text = suffixString + extensionString;
 				}
-			} else if (sender == (object)this.formatComboBox) {
+			} else if (sender == this.formatComboBox) {
 				if (this.dateRadioBtn.Checked) {
 					filenameLabel.Text = dateString + suffixString + extensionString;
 				} else if (this.textRadioBtn.Checked) {
@@ -413,8 +413,7 @@ namespace zeus {
 		}
 
 		private void locationComboBox_SelectedIndexChanged(object sender, EventArgs e) {
-			int val = locationComboBox.SelectedIndex;
-			Properties.Settings.Default.EXPORT_LocationIndex = val;
+			Properties.Settings.Default.EXPORT_LocationIndex = locationComboBox.SelectedIndex;
 			try {
 				locationComboBox.SelectedIndex = Properties.Settings.Default.EXPORT_LocationIndex;
 			} catch {

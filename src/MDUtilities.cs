@@ -153,9 +153,9 @@ namespace zeus
             // ratio. Example: a 3000x2000 preview clamps to 1000x1000, then the height becomes
             // 2000/3000*1000 = 666. Square images keep both clamped values.
             if (imgWidth > imgHeight)
-                newHeight = (int)(((float)imgHeight / (float)imgWidth) * (float)newWidth);
+                newHeight = (int)(((float)imgHeight / imgWidth) * newWidth);
             else if (imgWidth < imgHeight)
-                newWidth = (int)(((float)imgWidth / (float)imgHeight) * (float)newHeight);
+                newWidth = (int)(((float)imgWidth / imgHeight) * newHeight);
 
             if (isThumbnail)
             {
@@ -215,9 +215,9 @@ namespace zeus
                     int newHeight = imgHeight;
 
                     if (bmp.Width > bmp.Height)
-                        newHeight = (int)(((float)bmp.Height / (float)bmp.Width) * (float)newWidth);
+                        newHeight = (int)(((float)bmp.Height / bmp.Width) * newWidth);
                     else if (bmp.Width < bmp.Height)
-                        newWidth = (int)(((float)bmp.Width / (float)bmp.Height) * (float)newHeight);
+                        newWidth = (int)(((float)bmp.Width / bmp.Height) * newHeight);
 
                     //Fix the width and the height
                     int fixedPara = 0;

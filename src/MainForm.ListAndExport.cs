@@ -457,7 +457,7 @@ namespace zeus
         {
             // Passes each memory-transfer block from the MIIDTGAPI library to APPIPAPI, so the
             // image-processing settings are applied on the way to the saved file.
-            return (int)APPIPAPI_Xfer(ref stXfer, ProgressCallbackfunc);
+            return APPIPAPI_Xfer(ref stXfer, ProgressCallbackfunc);
         }
 
         // The native libraries keep the export's callbacks after exportBtn_Click returns, so the
@@ -544,7 +544,7 @@ namespace zeus
                 {
                     this.prepareIPsettingsforprocessing(item, ref ipseting, false);
 
-                    ret = (int)APPIPAPI_EXPORT(rawFilePath, ipseting);
+                    ret = APPIPAPI_EXPORT(rawFilePath, ipseting);
 
                     // The image and memory layout that APPIPAPI produced are passed to MIIDTGAPI
                     // before saving, so the saver expects the processed data.

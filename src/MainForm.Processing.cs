@@ -644,13 +644,13 @@ namespace zeus
             if (srcWidth > srcHeight)
             {
                 dstWidth = maximum;
-                dstHeight = (int)((float)((float)srcHeight / (float)srcWidth) * dstWidth);
+                dstHeight = (int)((float)srcHeight / srcWidth * dstWidth);
                 if (dstHeight < 1) dstHeight = 1;
             }
             else if (srcWidth < srcHeight)
             {
                 dstHeight = maximum;
-                dstWidth = (int)((float)((float)srcWidth / (float)srcHeight) * dstHeight);
+                dstWidth = (int)((float)srcWidth / srcHeight * dstHeight);
                 if (dstWidth < 1) dstWidth = 1;
             }
         } 
@@ -668,9 +668,7 @@ namespace zeus
             dstDrawRect.Width = srcCropRect.Width * calScale;
             dstDrawRect.Height = srcCropRect.Height * calScale;
 
-            PointF poi = dstDrawRect.Location;
-
-            if (poi.X < 0)
+            if (dstDrawRect.Location.X < 0)
             {
                 dstDrawRect.Location = new PointF(0, srcCropRect.Y * calScale);
             }
@@ -711,10 +709,9 @@ namespace zeus
 
                 rect = CalculatesizetoscaleF(realWidth, realHeight, new RectangleF(0, 0, realWidth, realHeight), Math.Max(bounds.Width, bounds.Height));
 
-                Size size = naviPicBox.Size;
                 // This centers the page inside the navigator box, and the result is the offset
                 // that GetCropRectFofNaviImg adds to the crop rectangle.
-                rect.X = Math.Abs((size.Width - rect.Width) / 2.0f);
+                rect.X = Math.Abs((naviPicBox.Size.Width - rect.Width) / 2.0f);
                 rect.Y = Math.Abs((naviPicBox.Size.Height - rect.Height) / 2.0f);
             }
             Log.Write("GetImageRectangleofNaviImg End");

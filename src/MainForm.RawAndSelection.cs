@@ -169,7 +169,7 @@ namespace zeus
                             byte[] imgdata = new byte[dwRowBytes * dwHeight];
                             // The pixel data starts after dwHeaderSize bytes; dwRowBytes *
                             // dwHeight bytes are taken from there.
-                            Array.Copy(rawdata, (long)stheader.dwHeaderSize, imgdata, 0, (int)(dwRowBytes * dwHeight));
+                            Array.Copy(rawdata, stheader.dwHeaderSize, imgdata, 0, (int)(dwRowBytes * dwHeight));
                             
                             Bitmap bm = new Bitmap((int)dwWidth, (int)dwHeight, (wFormat == 1 && wDepth == 24) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
                             System.Drawing.Imaging.BitmapData bmd = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bm.PixelFormat);
@@ -218,14 +218,14 @@ namespace zeus
                             // A single scale factor keeps the aspect ratio, chosen so the result
                             // fits inside the target box. For a 4000x3000 source into an 800x800
                             // box, the scale is min(0.2, 0.2667) = 0.2, giving 800x600.
-                            float scalevalue = Math.Min((float)dstWidth / (float)stheader.dwWidth, (float)dstHeight / (float)stheader.dwHeight);
+                            float scalevalue = Math.Min((float)dstWidth / stheader.dwWidth, (float)dstHeight / stheader.dwHeight);
                             // Casting to uint truncates, so the result can be one pixel smaller
                             // than exact scaling would give.
                             dwWidth = (uint)(stheader.dwWidth * scalevalue);
                             dwHeight = (uint)(stheader.dwHeight * scalevalue);
                             // The output rows are packed with no padding: three bytes per pixel
                             // for RGB, one for gray.
-                            dwRowBytes = (stheader.wFormat == 1 && stheader.wDepth == 24) ? (uint)(dwWidth * 3) : dwWidth ;
+                            dwRowBytes = (stheader.wFormat == 1 && stheader.wDepth == 24) ? dwWidth * 3 : dwWidth ;
 
                             // Negotiate returns the working buffer size that Start and Run need.
                             // It must be called before the buffer is allocated.

@@ -128,8 +128,8 @@ namespace zeus
                 SetForegroundWindow(this.Handle);
 
                 imageViewPicBox.Owner = this;
-                naviPic_DrawRect = new RectangleF(0, 0, (float)naviPicBox.Size.Width, (float)naviPicBox.Size.Height);
-                naviPic_ImgRect = new RectangleF(0, 0, (float)naviPicBox.Size.Width, (float)naviPicBox.Size.Height);
+                naviPic_DrawRect = new RectangleF(0, 0, naviPicBox.Size.Width, naviPicBox.Size.Height);
+                naviPic_ImgRect = new RectangleF(0, 0, naviPicBox.Size.Width, naviPicBox.Size.Height);
                 AdjustMainFromPosition();
 
                 startform.updatestring(MDLocalize.GetString("Msg_StartForm_MainFormLoad"));
