@@ -191,7 +191,7 @@ namespace zeus
             {
                 // This fills stMiiRawImgHeader. The row built below reads the raw fields from that
                 // header, so for a stream input they come from whatever header was read last.
-                if (MainForm.MIIDTGAPI_GatMiiRAWInfo(type, ref stMiiRawImgHeader) != 1)
+                if (MainForm.MIIDTGAPI_GatMiiRAWInfo(type, ref stMiiRawImgHeader) != (int)MIIDTGAPI_RC.UILRC_SUCCESS)
                 {
                     Log.Write("AddImage : MIIDTGAPI_GatMiiRAWInfo fail.");
                     Log.Write("AddImage End");
@@ -558,7 +558,7 @@ namespace zeus
                     // external converter turns it into the target file and deletes the BMP
                     // ("-AutoDel:on").
                     // A failed processing (ret not 1) saves nothing and stops the export below.
-                    if (ret == 1 && global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
+                    if (ret == (int)APPIP_RC.APPIP_RC_SUCCESS && global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue == (int)FORMAT.JPEG2K)
                     {
                         FORMAT tempformat = (FORMAT)global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue;
                         // The format setting is switched to BMP for a moment, so
@@ -571,7 +571,7 @@ namespace zeus
                         tmpFilePath = Path.Combine(Path.GetDirectoryName(tmpFilePath), Path.GetFileNameWithoutExtension(tmpFilePath) + "tmp" + Path.GetExtension(tmpFilePath));
                         ret = MIIDTGAPI_SaveImage(rawFilePath, tmpFilePath, exportForm.GetFormattoACQFFvalue(), true);
                         global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)tempformat;
-                        if (ret == 1)
+                        if (ret == (int)MIIDTGAPI_RC.UILRC_SUCCESS)
                         {
                             Process p = new Process();
                             ProcessStartInfo mypsi = new ProcessStartInfo();
@@ -585,7 +585,7 @@ namespace zeus
                             p.Dispose();
                         }
                     }
-                    else if (ret == 1)
+                    else if (ret == (int)APPIP_RC.APPIP_RC_SUCCESS)
                     {
                         ret = MIIDTGAPI_SaveImage(rawFilePath, exportFilePath, exportForm.GetFormattoACQFFvalue(), true);
                     }
@@ -604,7 +604,7 @@ namespace zeus
                         tmpFilePath = Path.Combine(Path.GetDirectoryName(tmpFilePath), Path.GetFileNameWithoutExtension(tmpFilePath) + "tmp" + Path.GetExtension(tmpFilePath));
                         ret = MIIDTGAPI_SaveImage(rawFilePath, tmpFilePath, exportForm.GetFormattoACQFFvalue(), false);
                         global::zeus.Properties.Settings.Default.EXPORT_FileFormatValue = (int)tempformat;
-                        if (ret == 1)
+                        if (ret == (int)MIIDTGAPI_RC.UILRC_SUCCESS)
                         {
                             Process p = new Process();
                             ProcessStartInfo mypsi = new ProcessStartInfo();
@@ -624,7 +624,7 @@ namespace zeus
 
                 // A result of 1 means success. Only then does the dialog move to the next file
                 // name, so a failed item's name is not skipped.
-                if (ret == 1)
+                if (ret == (int)MIIDTGAPI_RC.UILRC_SUCCESS)
                 {
                     exportForm.GetNextFileName();
                     exportedFileNameList.Add(item.SubItems[(int)IMAGEPROPERTY.IMAGE_NAME].Text);

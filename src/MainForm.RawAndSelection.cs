@@ -36,7 +36,7 @@ namespace zeus
 
                 //srcFormat : 1 ==> RGB : 0 ==> gray,  srcDepth : bits per pixel
 
-                if ( (srcFormat != 1 || srcDepth != 24) && (srcFormat != 0 || srcDepth != 8))
+                if ( (srcFormat != (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB || srcDepth != (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) && (srcFormat != (int)SD_eMiiPixelFormat.SD_MII_CONTONE || srcDepth != (int)SD_eMiiBitsPerPixel.SD_MII_8BPP))
                 {
                     Log.Write(string.Format("LoadCropArea End : image type not supported(srcFormat = {0}, srcDepth = {1})", srcFormat, srcDepth));
                     return null;
@@ -47,16 +47,16 @@ namespace zeus
                 // Bytes read per cropped row: three per pixel for 24-bit RGB, one per pixel for
                 // 8-bit gray. For a crop 100 pixels wide that is 300 bytes for RGB and 100 bytes
                 // for gray.
-                int readbytes_asrow = (srcFormat == 1 && srcDepth == 24) ? srcWidth * 3 : srcWidth  ;
+                int readbytes_asrow = (srcFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && srcDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) ? srcWidth * 3 : srcWidth  ;
                 fs = new System.IO.FileStream( rawfilename, FileMode.Open, FileAccess.Read);
 
                 // The pixel format follows the two supported source types; any other type was
                 // already rejected by the check above.
-                Bitmap bm = new Bitmap(srcWidth, srcHeight, (srcFormat == 1 && srcDepth == 24) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
+                Bitmap bm = new Bitmap(srcWidth, srcHeight, (srcFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && srcDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
                 System.Drawing.Imaging.BitmapData bmd = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bm.PixelFormat);
                 IntPtr ptrbmscan = bmd.Scan0;
 
-                if (srcFormat == 1 && srcDepth == 24)
+                if (srcFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && srcDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP)
                 {
                     int nindex = 0;
                     byte[] line = new byte[readbytes_asrow];
@@ -99,7 +99,7 @@ namespace zeus
                         ptrbmscan = IntPtr.Add(ptrbmscan, bmd.Stride);
                     }
                 }
-                else if(srcFormat == 0 && srcDepth == 8)
+                else if(srcFormat == (int)SD_eMiiPixelFormat.SD_MII_CONTONE && srcDepth == (int)SD_eMiiBitsPerPixel.SD_MII_8BPP)
                 {
                     // A Format8bppIndexed bitmap starts with a palette that is not a gray ramp, so
                     // a gray palette is set before any pixels are copied.
@@ -149,7 +149,7 @@ namespace zeus
             {
                 Image returnimg = null;
                 //RGB or Gray
-                if ((stheader.wFormat == 1 && stheader.wDepth == 24) || (stheader.wFormat == 0 && stheader.wDepth == 8))
+                if ((stheader.wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && stheader.wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) || (stheader.wFormat == (int)SD_eMiiPixelFormat.SD_MII_CONTONE && stheader.wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_8BPP))
                 {
                     // A zero target width or height skips all work and returns null.
                     if(dstWidth != 0 && dstHeight != 0)
@@ -171,10 +171,10 @@ namespace zeus
                             // dwHeight bytes are taken from there.
                             Array.Copy(rawdata, stheader.dwHeaderSize, imgdata, 0, (int)(dwRowBytes * dwHeight));
                             
-                            Bitmap bm = new Bitmap((int)dwWidth, (int)dwHeight, (wFormat == 1 && wDepth == 24) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
+                            Bitmap bm = new Bitmap((int)dwWidth, (int)dwHeight, (wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
                             System.Drawing.Imaging.BitmapData bmd = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bm.PixelFormat);
                             IntPtr ptrbmscan = bmd.Scan0;
-                            if (wFormat == 1 && wDepth == 24)
+                            if (wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP)
                             {
                                 byte[] tmployedata = new byte[bmd.Height * bmd.Stride];
                                 int nindex = 0;
@@ -225,11 +225,11 @@ namespace zeus
                             dwHeight = (uint)(stheader.dwHeight * scalevalue);
                             // The output rows are packed with no padding: three bytes per pixel
                             // for RGB, one for gray.
-                            dwRowBytes = (stheader.wFormat == 1 && stheader.wDepth == 24) ? dwWidth * 3 : dwWidth ;
+                            dwRowBytes = (stheader.wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && stheader.wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) ? dwWidth * 3 : dwWidth ;
 
                             // Negotiate returns the working buffer size that Start and Run need.
                             // It must be called before the buffer is allocated.
-                            uint outbuffersize = APPIPAPIRESIZE_MIINegotiate(1, rawfilename, dwWidth, dwHeight);
+                            uint outbuffersize = APPIPAPIRESIZE_MIINegotiate((ushort)APPIPRESIZEMETHOD.APPIPRESIZE_BILINEAR, rawfilename, dwWidth, dwHeight);
                             IntPtr ptrbuf = Marshal.AllocHGlobal((int)outbuffersize);
 
                             Bitmap bm = null;
@@ -244,13 +244,13 @@ namespace zeus
                                 // The buffer from AllocHGlobal is handed to Start, Run and Finish
                                 // in turn.
                                 short isret = APPIPAPIRESIZE_MIIStart(ptrbuf);
-                                if (isret == 1)
+                                if (isret == (short)APPIP_RC.APPIP_RC_SUCCESS)
                                 {
                                     uint ntotalrows = 0;
                                     short rowsOutDataRead = 0;
                                     int iRow = 0; int iLine = 0;
                                     //RGB or Gray
-                                    bm = new Bitmap((int)dwWidth, (int)dwHeight, (wFormat == 1 && wDepth == 24) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
+                                    bm = new Bitmap((int)dwWidth, (int)dwHeight, (wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP) ? PixelFormat.Format24bppRgb : PixelFormat.Format8bppIndexed);
                                     System.Drawing.Imaging.BitmapData bmd = bm.LockBits(new Rectangle(0, 0, bm.Width, bm.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, bm.PixelFormat);
 
                                     IntPtr ptrbmscan = bmd.Scan0;
@@ -269,7 +269,7 @@ namespace zeus
                                         if (rowsOutDataRead < 0)
                                             break;      // error
 
-                                        if (wFormat == 1 && wDepth == 24)
+                                        if (wFormat == (int)SD_eMiiPixelFormat.SD_MII_COLOR_ARGB && wDepth == (int)SD_eMiiBitsPerPixel.SD_MII_24BPP)
                                         {
                                             int nindex = 0;
                                             iRow = 0;
@@ -806,7 +806,7 @@ namespace zeus
                     ListViewItem lvi = aSelectedItem;
                     filterusmForm.FilterUSM_Shown(ref lvi, ref imageViewPicBox);
                 }
-                else if (selectedFilter == 0 || selectedFilter == FILTER.BLUR || selectedFilter == FILTER.BLURMORE || selectedFilter == FILTER.EDGEENHANCEMENT)
+                else if (selectedFilter == FILTER.NONE || selectedFilter == FILTER.BLUR || selectedFilter == FILTER.BLURMORE || selectedFilter == FILTER.EDGEENHANCEMENT)
                 {
                     filtertableLayoutPanel.BackColor = System.Drawing.SystemColors.Control;
                 }

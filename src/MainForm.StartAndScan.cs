@@ -79,7 +79,7 @@ namespace zeus
                 if (filtergaussianblurForm == null) { filtergaussianblurForm = new FilterGaussianBlur(this); }
 
                 Log.Write("APPIPAPIRESIZE_Init Start");
-                if (APPIPAPIRESIZE_Init() != 1)
+                if (APPIPAPIRESIZE_Init() != (int)APPIP_RC.APPIP_RC_SUCCESS)
                 {
                     MessageBox.Show("APPIPAPIRESIZE_Init fail.", MDUtilities.twainAPName);
                     System.Environment.Exit(0);
@@ -87,7 +87,7 @@ namespace zeus
                 Log.Write("APPIPAPIRESIZE_Init End");
 
                 Log.Write("APPIPAPI_Init Start");
-                if (APPIPAPI_Init(0) != 1)
+                if (APPIPAPI_Init(0) != (int)APPIP_RC.APPIP_RC_SUCCESS)
                 {
                     MessageBox.Show("APPIPAPI_Init fail.", MDUtilities.twainAPName);
                     System.Environment.Exit(0);
