@@ -188,7 +188,7 @@ namespace zeus
 		{
 			try {
 				if (_item != null) {
-					_Owner.UpdateimageViewPicBoxImage(_Owner.IPPorcessing(_item, _imageViewPicBox.realimage_backup, false, false));
+					_Owner.UpdateimageViewPicBoxImage(_Owner.IPProcessing(_item, _imageViewPicBox.realimage_backup, false, false));
 				}
 			}
 			catch (Exception ex) {

@@ -270,7 +270,7 @@ namespace zeus
             {
                 if (_item != null)
                 {
-                    _Owner.UpdateimageViewPicBoxImage(_Owner.IPPorcessing(_item, _imageViewPicBox.realimage_backup, false, false));
+                    _Owner.UpdateimageViewPicBoxImage(_Owner.IPProcessing(_item, _imageViewPicBox.realimage_backup, false, false));
                 }
             }
             catch (Exception ex)

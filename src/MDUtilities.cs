@@ -465,7 +465,7 @@ namespace zeus
         /// byte count must match that struct's marshalled size, as in the *SettingSize fields. Any
         /// other type returns null.
         /// </summary>
-        public static object GetButtonScanFunctionStrcut(BinaryReader br, int sizeOfBytes, FunctionTypes type)
+        public static object GetButtonScanFunctionStruct(BinaryReader br, int sizeOfBytes, FunctionTypes type)
         {
             byte[] bufferData = br.ReadBytes(sizeOfBytes);
             IntPtr bufferIntPtr = Marshal.AllocHGlobal(bufferData.Length);

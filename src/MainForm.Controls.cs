@@ -86,13 +86,13 @@ namespace zeus
             Log.Write("Initiptabcontrol End");
         }
 
-        private void InitScannerContorlView()
+        private void InitScannerControlView()
         {
-            Log.Write("InitScannerContorlView Start");
+            Log.Write("InitScannerControlView Start");
             RadioButton lampRadioBtn = lampStatusNumber == (int)LAMP.ALL ? allLampRadioBtn : lampStatusNumber == (int)LAMP.LEFT ? leftLampRadioBtn : rightLampRadioBtn;
             lampRadioBtn.Checked = true;
             LampRadioBtn_CheckedChanged(lampRadioBtn, EventArgs.Empty);
-            Log.Write("InitScannerContorlView End");
+            Log.Write("InitScannerControlView End");
         }
         #endregion
 
@@ -183,7 +183,7 @@ namespace zeus
             Log.Write("InitScalecontrol End");
         }
 
-        private void EnabledScalecontorls(bool enabled)
+        private void EnabledScalecontrols(bool enabled)
         {
             zoominBtn.Enabled = zoomoutBtn.Enabled = fitimageBtn.Enabled = actualimageBtn.Enabled = scaletrackBar.Enabled = enabled;
         }

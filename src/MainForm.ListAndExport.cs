@@ -729,20 +729,20 @@ namespace zeus
             //remove selected picture
             else if (e.KeyCode == Keys.Delete)
             {
-                bool ischricked = false;
+                bool isdeleted = false;
 
                 foreach (ListViewItem item in this.thumbnailView.Items)
                 {
                     if (!item.Selected)
                         continue;
 
-                    ischricked = true;
+                    isdeleted = true;
                     // Deleting by index while looping over Items changes the collection being
                     // walked.
                     this.deleteselectedimages(item.Index);
                 }
 
-                if (ischricked)
+                if (isdeleted)
                 {
                     // The preview and viewer are cleared only when something was deleted. The
                     // forced collection frees the released images.

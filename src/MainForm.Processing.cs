@@ -18,22 +18,22 @@ namespace zeus
         /// selection, a null image, an unsupported pixel format or an exception. The caller owns
         /// the returned bitmap.
         /// </summary>
-        public Image IPPorcessing(ListViewItem item, Image ori_img, bool isthumbnail, bool isusingSelectedItems = false)
+        public Image IPProcessing(ListViewItem item, Image ori_img, bool isthumbnail, bool isusingSelectedItems = false)
         {
-            Log.Write("IPPorcessing Start");
+            Log.Write("IPProcessing Start");
             // A null item falls back to the first selected thumbnail, but only when
             // isusingSelectedItems is set.
             if (item == null)
             {
                 if (!isusingSelectedItems)
                 {
-                    Log.Write("IPPorcessing End : !isusingSelectedItems");
+                    Log.Write("IPProcessing End : !isusingSelectedItems");
                     return null;
                 }
 
                 if (thumbnailView.SelectedItems.Count <= 0)
                 {
-                    Log.Write("IPPorcessing End : thumbnailView.SelectedItems.Count <= 0");
+                    Log.Write("IPProcessing End : thumbnailView.SelectedItems.Count <= 0");
                     return null;
                 }
 
@@ -42,7 +42,7 @@ namespace zeus
 
             if (ori_img == null)
             {
-                Log.Write("IPPorcessing End : ori_img is null");
+                Log.Write("IPProcessing End : ori_img is null");
                 return null;
             }
 
@@ -53,26 +53,26 @@ namespace zeus
                 // original thumbnails can be processed again later from the same source.
                 bmp = (Bitmap)ori_img.Clone();
 
-                APPIP_IMAGEFORMAT image_fomart = APPIP_IMAGEFORMAT.APPIP_IF_BGR;
+                APPIP_IMAGEFORMAT image_format = APPIP_IMAGEFORMAT.APPIP_IF_BGR;
                 APPIP_IMAGETYPE image_type = APPIP_IMAGETYPE.APPIP_IT_Color;
                 // Only 24-bit, 32-bit ARGB and 8-bit indexed images are handled; any other pixel
                 // format returns null without calling the native code.
                 switch (bmp.PixelFormat)
                 {
                     case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
-                        image_fomart = APPIP_IMAGEFORMAT.APPIP_IF_BGR;
+                        image_format = APPIP_IMAGEFORMAT.APPIP_IF_BGR;
                         image_type = APPIP_IMAGETYPE.APPIP_IT_Color;
                         break;
                     case System.Drawing.Imaging.PixelFormat.Format32bppArgb:
-                        image_fomart = APPIP_IMAGEFORMAT.APPIP_IF_BGR0;
+                        image_format = APPIP_IMAGEFORMAT.APPIP_IF_BGR0;
                         image_type = APPIP_IMAGETYPE.APPIP_IT_Color;
                         break;
                     case System.Drawing.Imaging.PixelFormat.Format8bppIndexed:
-                        image_fomart = APPIP_IMAGEFORMAT.APPIP_IF_PLANAR;
+                        image_format = APPIP_IMAGEFORMAT.APPIP_IF_PLANAR;
                         image_type = APPIP_IMAGETYPE.APPIP_IT_Gray;
                         break;
                     default:
-                        Log.Write(string.Format("IPPorcessing End : bmp.PixelFormat is {0}", bmp.PixelFormat));
+                        Log.Write(string.Format("IPProcessing End : bmp.PixelFormat is {0}", bmp.PixelFormat));
                         bmp.Dispose();
                         return null;
                 }
@@ -84,13 +84,13 @@ namespace zeus
                 // thumbnail call leaves smoothing and the filter switched off in that field until
                 // the next full-size call.
                 prepareIPsettingsforprocessing(item, ref ipseting, isthumbnail);
-                Log.Write(string.Format("IPPorcessing : APPIPAPI_PREVIEW Start"));
+                Log.Write(string.Format("IPProcessing : APPIPAPI_PREVIEW Start"));
                 // The native call edits the pixels in place through Scan0, so it works on the
                 // clone and never on ori_img. Width, height and stride come from the locked data,
                 // and stride can be wider than width times bytes per pixel because each row is
                 // padded.
-                APPIPAPI_PREVIEW(BmpData.Scan0, (uint)BmpData.Width, (uint)BmpData.Height, (uint)BmpData.Stride, (uint)BmpData.PixelFormat, (ushort)image_fomart, (ushort)image_type, (uint)bmp.VerticalResolution, ipseting);
-                Log.Write(string.Format("IPPorcessing : APPIPAPI_PREVIEW End"));
+                APPIPAPI_PREVIEW(BmpData.Scan0, (uint)BmpData.Width, (uint)BmpData.Height, (uint)BmpData.Stride, (uint)BmpData.PixelFormat, (ushort)image_format, (ushort)image_type, (uint)bmp.VerticalResolution, ipseting);
+                Log.Write(string.Format("IPProcessing : APPIPAPI_PREVIEW End"));
                 bmp.UnlockBits(BmpData);
                 // Sub item 18 holds the rotation step, and its value is cast straight to
                 // RotateFlipType. So 0 to 3 mean 0, 90, 180 and 270 degrees with no flip, and any
@@ -99,13 +99,13 @@ namespace zeus
                 // Rotation runs after the native filter, so the filter always sees the unrotated
                 // scan, even though the rotation value is also passed in ipseting.
                 bmp.RotateFlip((RotateFlipType)Rotate);
-                Log.Write("IPPorcessing En");
+                Log.Write("IPProcessing En");
                 return bmp;
             }
             catch (Exception e)
             {
                 if (bmp != null) bmp.Dispose();
-                Log.Write(string.Format("IPPorcessing End : {0}", e.Message));
+                Log.Write(string.Format("IPProcessing End : {0}", e.Message));
                 MessageBox.Show(e.Message, MDUtilities.twainAPName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
             }
@@ -117,7 +117,7 @@ namespace zeus
             Updateselectedthumbnail(item);
             // UpdateimageViewPicBoxImage ignores null, so if processing fails the preview keeps
             // showing the last good image.
-            UpdateimageViewPicBoxImage(IPPorcessing(item, imageViewPicBox.realimage_backup, false, false));
+            UpdateimageViewPicBoxImage(IPProcessing(item, imageViewPicBox.realimage_backup, false, false));
             Log.Write("IPProcessingOnSelectedItemOfMainFrom End");
         }
 
@@ -128,10 +128,10 @@ namespace zeus
             {
                 // The same ImageKey indexes both thumbnailImageList and
                 // original_thumbnailArrayList, so the two lists must stay in the same order. A
-                // null result from IPPorcessing goes into GetThumbNail, which returns null for a
+                // null result from IPProcessing goes into GetThumbNail, which returns null for a
                 // null bitmap. Sub items 6 and 7 hold the real width and height, and 18 holds the
                 // rotation.
-                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
+                thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPProcessing(item, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
                 // The navigator shows the entry read back from the image list, a new copy. It is
                 // not the bitmap just built, and the copy it replaces is disposed.
                 Image oldNaviImage = naviPicBox.Image;
@@ -285,7 +285,7 @@ namespace zeus
                     scalelabel.Text = MDLocalize.GetString("Scale_Fit");
                 }
                 // The thumbnail is rebuilt from the unprocessed original, without calling
-                // IPPorcessing, so the reset page shows no processing.
+                // IPProcessing, so the reset page shows no processing.
                 thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
             }
             itemSelectionChanged = false;
@@ -509,7 +509,7 @@ namespace zeus
             {
                 ip.stTextureSmoothing.nStrength = System.Convert.ToUInt16(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_STRENGTH].Text);
                 // cEnable and cPreserveDetail test ipseting, not ip. This only matches nStrength
-                // when ip is passed by reference as ipseting, which is how IPPorcessing calls it.
+                // when ip is passed by reference as ipseting, which is how IPProcessing calls it.
                 ip.stTextureSmoothing.cEnable   = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : 1);
                 ip.stTextureSmoothing.cPreserveDetail = (byte)(ipseting.stTextureSmoothing.nStrength == 0 ? 0 : System.Convert.ToBoolean(item.SubItems[(int)IMAGEPROPERTY.IP_SMOOTHING_PRESERVEDETAIL].Text) ? 1 : 0);
 

@@ -103,7 +103,7 @@ namespace zeus
                 {
                     // A Format8bppIndexed bitmap starts with a palette that is not a gray ramp, so
                     // a gray palette is set before any pixels are copied.
-                    bm.Palette = SetGrayPallete(bm.Palette);
+                    bm.Palette = SetGrayPalette(bm.Palette);
                     byte[] data = new byte[readbytes_asrow]; 
                     // Same offset rule as the RGB case, but with one byte per pixel, so X is added
                     // without being multiplied.
@@ -197,7 +197,7 @@ namespace zeus
                             }
                             else
                             {
-                                bm.Palette = SetGrayPallete(bm.Palette);
+                                bm.Palette = SetGrayPalette(bm.Palette);
                                 int readindex = 0;
                                 byte[] bmline = new byte[dwRowBytes];
                                 for (int ty = 0; ty < dwHeight; ty++)
@@ -302,7 +302,7 @@ namespace zeus
                                         {
                                             // In the gray path readindex is reset on every pass,
                                             // because each Run call fills rowData from its start.
-                                            bm.Palette = SetGrayPallete(bm.Palette);
+                                            bm.Palette = SetGrayPalette(bm.Palette);
                                             readindex = 0;
                                             iRow = 0;
                                             for (; iRow < rowsOutDataRead; iRow++)
@@ -359,7 +359,7 @@ namespace zeus
         /// values map straight to brightness. ColorPalette.Entries returns the array the palette
         /// holds, so the changes are kept when the palette is assigned back to the bitmap.
         /// </summary>
-        private ColorPalette SetGrayPallete(ColorPalette plt)
+        private ColorPalette SetGrayPalette(ColorPalette plt)
         {
             for (int i = plt.Entries.Length - 1; i >= 0 ; i--)
             {
@@ -426,7 +426,7 @@ namespace zeus
                         return;
                     }
 
-                    EnabledScalecontorls(true);
+                    EnabledScalecontrols(true);
                     InitScalecontrol(imageViewPicBox.fitimagescalevalue);
 
                     for (int i = 0; i < this.scaleoptionsAL.Count; i++)
@@ -471,7 +471,7 @@ namespace zeus
                             // The thumbnail is rebuilt from the stored original at the same
                             // ImageList index, so the original list and the ImageList must stay in
                             // the same order.
-                            thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPPorcessing(item, (Image)this.original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
+                            thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)] = GetThumbNail((Bitmap)IPProcessing(item, (Image)this.original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(item.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(item.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
 
                             naviPicBox.Image = thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(item.ImageKey)];
                         }
@@ -488,7 +488,7 @@ namespace zeus
                 }
                 else			//Multiple(2 or more) items, or no item selected
                 {
-                    EnabledScalecontorls(false);
+                    EnabledScalecontrols(false);
                     // The export button stays enabled for two or more selected items and is
                     // disabled when none is selected.
                     this.exportBtn.Enabled = Convert.ToBoolean(thumbnailView.SelectedItems.Count);
@@ -693,7 +693,7 @@ namespace zeus
                             {
                                 // A filter change is applied to the stored backup of the full
                                 // image rather than through the common processing call.
-                                UpdateimageViewPicBoxImage(IPPorcessing(item, this.imageViewPicBox.realimage_backup, false, false));
+                                UpdateimageViewPicBoxImage(IPProcessing(item, this.imageViewPicBox.realimage_backup, false, false));
                             }
                         }
                     }

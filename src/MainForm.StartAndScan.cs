@@ -99,8 +99,8 @@ namespace zeus
                 startform.updatestring(MDLocalize.GetString("Msg_StartForm_LoadSettings"));
                 LoadSettings();
                 Initiptabcontrol();
-                InitScannerContorlView();
-                EnabledScalecontorls(false);
+                InitScannerControlView();
+                EnabledScalecontrols(false);
                 InitScalecontrol(1f);
                 this.ipTabControl.SelectedIndexChanged += new EventHandler(this.ipTabControl_SelectedIndexChanged);
 
@@ -110,7 +110,7 @@ namespace zeus
                 foreach (ListViewItem lvi in thumbnailView.Items)
                 {
                     thumbnailImageList.Images[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)] =
-                        GetThumbNail((Bitmap)IPPorcessing(lvi, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
+                        GetThumbNail((Bitmap)IPProcessing(lvi, (Image)original_thumbnailArrayList[thumbnailImageList.Images.IndexOfKey(lvi.ImageKey)], true, false), thumbNailSize, thumbNailSize, thumbBorderColor, int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_WIDTH].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.RAW_HEIGHT].Text), int.Parse(lvi.SubItems[(int)IMAGEPROPERTY.IP_ROTATION].Text));
                 }
                 Log.Write("thumbnailImageListImagesAdd End");
                 #endregion

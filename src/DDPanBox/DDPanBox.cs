@@ -480,7 +480,7 @@ namespace DDPanBox
             {
                 // Displays a processed copy of the backup. The backup keeps the unprocessed pixels
                 // for reset.
-                _real_image = _Owner.IPPorcessing(null, _real_image_backup, false, true);
+                _real_image = _Owner.IPProcessing(null, _real_image_backup, false, true);
                 this.Refresh();
             }
         }
