@@ -154,6 +154,9 @@ namespace zeus
         {
             Log.EscapeChar("\n");
             Log.Write("MainForm_Load Start");
+            // Mono never performs the layout put off while InitializeComponent suspended it, and
+            // the preview stays 1x1: it is sized to its panel before the selection below loads it.
+            splitContainer2.Panel1.PerformLayout();
             foreach (ListViewItem lvi in thumbnailView.Items)
             {
                 lvi.Selected = lvi.ImageKey == Properties.Settings.Default.MAIN_SelectedImageKey;
